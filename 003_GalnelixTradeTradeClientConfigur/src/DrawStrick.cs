@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using Galnelix.Trade.Server.Model.Product;
 using System.Drawing.Drawing2D;
 
 namespace Galnelix.Trade.TradeClient.Configure
