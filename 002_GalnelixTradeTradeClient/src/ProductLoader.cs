@@ -60,6 +60,9 @@ namespace Galnelix.Trade.TradeClient
             ModelInBase mi = new ModelInBase();
 
             Dictionary<string, string> errDic;
+            // Subscribed before Call, so a reply that arrives at once is not lost.
+            funcCall.FuncError += new FuncErrorHandler(funcCall_FuncError);
+            funcCall.FuncResult += new FuncResultHandler<ListModel_out<ProductCategoryModel_out>>(funcCall_FuncResult);
             funcCall.Call("ProductCategoryLoader", mi, out errDic);
 
             // Any entry in errDic is reported as one generic load error. The messages in errDic
@@ -70,11 +73,6 @@ namespace Galnelix.Trade.TradeClient
                 {
                     this.LoadErr("加载错误");  
                 }
-            }
-            else
-            {
-                funcCall.FuncError += new FuncErrorHandler(funcCall_FuncError);
-                funcCall.FuncResult += new FuncResultHandler<ListModel_out<ProductCategoryModel_out>>(funcCall_FuncResult);
             }
         }
 
@@ -89,6 +87,8 @@ namespace Galnelix.Trade.TradeClient
             ModelInBase mi = new ModelInBase();
 
             Dictionary<string, string> errDic;
+            funcCall.FuncError += new FuncErrorHandler(productFuncCall_FuncError);
+            funcCall.FuncResult += new FuncResultHandler<ListModel_out<ProductModel_out>>(productFuncCall_FuncResult);
             funcCall.Call("ProductLoader", mi, out errDic);
 
             // Any entry in errDic is reported as one generic load error, as with categories.
@@ -98,11 +98,6 @@ namespace Galnelix.Trade.TradeClient
                 {
                     this.LoadErr("加载错误");
                 }
-            }
-            else
-            {
-                funcCall.FuncError += new FuncErrorHandler(productFuncCall_FuncError);
-                funcCall.FuncResult += new FuncResultHandler<ListModel_out<ProductModel_out>>(productFuncCall_FuncResult);
             }
         }
 

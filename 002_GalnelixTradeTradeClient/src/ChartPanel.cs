@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Galnelix.Trade.Server.Model;
+using Galnelix.Trade.TradeClient.Configure;
+using Galnelix.Trade.TradeClient.Configure.Chart;
+using Galnelix.Trade.TradeClient.Configure.DrawLine;
+
+namespace Galnelix.Trade.TradeClient
+{
+    /// <summary>
+    /// K线图：主图分区（KChart 与主图指标）和其下的副图分区。
+    /// 商品或周期改变时读出该周期文件中的K线，向服务器请求最后一根起的K线，合并保存后重算并重画
+    /// </summary>
+    public class ChartPanel : Panel
+    {
+        private const int MaxSubSectionCount = 3;
+        private PeriodFile[] periodFiles = { new WeekPeriodFile() };
+        private PeriodFile periodFile;
+        private ProductModel_out product;
+        private string drawLineName;
+        private DrawLineBase drawingLine;
+        private bool showCross;
+        private Point mouse;
+
+        public Section MainSection { get; } = new Section { IsMainSection = true };
+        public List<Section> SubSections { get; } = new List<Section>();
+
+        /// <summary>
+        /// 提示信息
+        /// </summary>
+        public event NoticeHandler Notice;
+
+        public ChartPanel()
+        {
+            this.DoubleBuffered = true;
+            MainSection.AddChart(ChartFactory.ProduceChart("KChart"));
+            GlobalEventSingleton events = GlobalEventSingleton.CreateInstance();
+            events.ProductChange += Events_ProductChange;
+            events.PeriodChange += Events_PeriodChange;
+            events.AddChart += Events_AddChart;
+            events.DrawLineRequire += Events_DrawLineRequire;
+            events.LineTypeChange += Events_LineTypeChange;
+            events.GridStatusChange += Events_GridStatusChange;
+            events.CrossStatusChange += Events_CrossStatusChange;
+        }
+
+        private IEnumerable<Section> Sections
+        {
+            get { return new[] { MainSection }.Concat(SubSections); }
+        }
+
+        private void Events_ProductChange(int productId, int index)
+        {
+            product = GlobalSingleton.CreateInstance().ProductIDDictionary[productId];
+            LoadBars();
+        }
+
+        private void Events_PeriodChange(int periodType)
+        {
+            periodFile = periodFiles.FirstOrDefault(p => p.GetTypeIndex() == periodType);
+            LoadBars();
+        }
+
+        private void Events_AddChart(string name)
+        {
+            AddChartResult result = AddChart(name);
+            if (result != AddChartResult.Success)
+            {
+                Notice?.Invoke(result == AddChartResult.AlreadyExist ? "已经存在这个指标" : "副图已经达到上限");
+            }
+        }
+
+        private void Events_DrawLineRequire(string name)
+        {
+            drawLineName = name;
+            drawingLine = null;
+        }
+
+        private void Events_LineTypeChange(KLineType type)
+        {
+            Invalidate();
+        }
+
+        private void Events_GridStatusChange(bool isGrid)
+        {
+            foreach (Section section in Sections)
+            {
+                section.ShowGrid = isGrid;
+            }
+            Invalidate();
+        }
+
+        private void Events_CrossStatusChange(bool isCross)
+        {
+            showCross = isCross;
+            Invalidate();
+        }
+
+        /// <summary>
+        /// 主图指标加入主图，其余各占一个副图
+        /// </summary>
+        public AddChartResult AddChart(string name)
+        {
+            ChartBase chart = ChartFactory.ProduceChart(name);
+            if (Sections.Any(s => s.ChartCollection.Any(c => c.GetType() == chart.GetType())))
+            {
+                return AddChartResult.AlreadyExist;
+            }
+            if (chart.IsMainSection)
+            {
+                MainSection.AddChart(chart);
+            }
+            else
+            {
+                if (SubSections.Count >= MaxSubSectionCount)
+                {
+                    return AddChartResult.Enough;
+                }
+                Section section = new Section { KCollection = MainSection.KCollection, ShowGrid = MainSection.ShowGrid };
+                SubSections.Add(section);
+                section.AddChart(chart);
+                LayoutSections();
+            }
+            Invalidate();
+            return AddChartResult.Success;
+        }
+
+        /// <summary>
+        /// 读出当前商品当前周期已保存的K线，再向服务器请求最后一根起的K线
+        /// </summary>
+        private void LoadBars()
+        {
+            if (product == null || periodFile == null)
+            {
+                return;
+            }
+            string code = product.DataCode;
+            PeriodFile file = periodFile;
+            List<KlineModel> bars = file.Read(code);
+            foreach (Section section in Sections)
+            {
+                section.KCollection = bars;
+                section.DrawLineCollection.Clear();
+            }
+            MainSection.ProductName = product.Name;
+            RefreshCharts(0);
+
+            FuncCall<KlineRequestModel_in, ListModel_out<KlineModel>> funcCall = new FuncCall<KlineRequestModel_in, ListModel_out<KlineModel>>();
+            funcCall.FuncResult += result => BeginInvoke((Action)(() =>
+            {
+                // 期间换了商品或周期时丢弃
+                if (bars == MainSection.KCollection)
+                {
+                    RefreshCharts(file.Merge(code, bars, result.ItemCollection));
+                }
+            }));
+            funcCall.FuncError += error => Notice?.Invoke(error.ErrorMsg);
+            KlineRequestModel_in request = new KlineRequestModel_in { Code = code, Type = file.GetTypeIndex(), StartTime = bars.Count > 0 ? bars[bars.Count - 1].time : 0 };
+            Dictionary<string, string> errors;
+            funcCall.Call("KlineLoader", request, out errors);
+        }
+
+        /// <summary>
+        /// 各分区的图表从第 num 根K线起重算并重画
+        /// </summary>
+        public void RefreshCharts(int num)
+        {
+            foreach (Section section in Sections)
+            {
+                foreach (ChartBase chart in section.ChartCollection)
+                {
+                    chart.Refresh(num);
+                }
+            }
+            Invalidate();
+        }
+
+        private void LayoutSections()
+        {
+            int mainHeight = SubSections.Count == 0 ? ClientSize.Height : ClientSize.Height * 3 / 5;
+            int subHeight = SubSections.Count == 0 ? 0 : (ClientSize.Height - mainHeight) / SubSections.Count;
+            int top = 0;
+            foreach (Section section in Sections)
+            {
+                section.Left = 0;
+                section.Top = top;
+                section.Width = ClientSize.Width;
+                section.Height = section == MainSection ? mainHeight : subHeight;
+                top += section.Height;
+            }
+            Invalidate();
+        }
+
+        protected override void OnResize(EventArgs eventargs)
+        {
+            base.OnResize(eventargs);
+            LayoutSections();
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            SysSettingColor colors = GlobalSingleton.CreateInstance().SysSettingColor;
+            e.Graphics.Clear(colors.BackgroudColor);
+            foreach (Section section in Sections)
+            {
+                section.Paint(e.Graphics);
+            }
+            Section current = SectionAt(mouse);
+            if (showCross && current != null)
+            {
+                using (Pen pen = new Pen(colors.CrossColor))
+                using (Brush tipBack = new SolidBrush(colors.CrossTipBgColor))
+                using (Brush tip = new SolidBrush(colors.CrossTipColor))
+                {
+                    e.Graphics.DrawLine(pen, 0, mouse.Y, ClientSize.Width, mouse.Y);
+                    e.Graphics.DrawLine(pen, mouse.X, 0, mouse.X, ClientSize.Height);
+                    string text = current.YToValue(mouse.Y).ToString("0.####");
+                    SizeF size = e.Graphics.MeasureString(text, Font);
+                    e.Graphics.FillRectangle(tipBack, ClientSize.Width - size.Width - 2, mouse.Y - size.Height / 2, size.Width + 2, size.Height);
+                    e.Graphics.DrawString(text, Font, tip, ClientSize.Width - size.Width - 1, mouse.Y - size.Height / 2);
+                }
+            }
+        }
+
+        private Section SectionAt(Point point)
+        {
+            return Sections.FirstOrDefault(s => point.Y >= s.Top && point.Y < s.Top + s.Height);
+        }
+
+        /// <summary>
+        /// 画线时依次放下控制点；否则选中点中的分区、图表和画线
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            Section section = SectionAt(e.Location);
+            if (section == null)
+            {
+                return;
+            }
+            if (drawLineName != null)
+            {
+                if (drawingLine == null)
+                {
+                    drawingLine = (DrawLineBase)Activator.CreateInstance(typeof(DrawLineBase).Assembly.GetType(typeof(DrawLineBase).Namespace + "." + drawLineName, true));
+                    drawingLine.ParentSection = section;
+                    drawingLine.LineColor = GlobalSingleton.CreateInstance().SysSettingColor.TipColor;
+                }
+                drawingLine.HandlePointCollection.Add(new HandPoint { time = section.XToTime(e.X), Value = section.YToValue(e.Y) });
+                if (drawingLine.HandlePointCollection.Count == drawingLine.AllPointCount)
+                {
+                    drawingLine.ParentSection.DrawLineCollection.Add(drawingLine);
+                    drawingLine = null;
+                    drawLineName = null;
+                }
+            }
+            else
+            {
+                foreach (Section s in Sections)
+                {
+                    s.IsSelected = s == section;
+                    s.ChartCollection.ForEach(c => c.IsSelected = s == section && c.HitTest(e.X, e.Y));
+                    s.DrawLineCollection.ForEach(l => l.IsSelected = s == section && l.HitTest(e.X, e.Y));
+                }
+            }
+            Invalidate();
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            mouse = e.Location;
+            if (showCross)
+            {
+                Invalidate();
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            GlobalEventSingleton events = GlobalEventSingleton.CreateInstance();
+            events.ProductChange -= Events_ProductChange;
+            events.PeriodChange -= Events_PeriodChange;
+            events.AddChart -= Events_AddChart;
+            events.DrawLineRequire -= Events_DrawLineRequire;
+            events.LineTypeChange -= Events_LineTypeChange;
+            events.GridStatusChange -= Events_GridStatusChange;
+            events.CrossStatusChange -= Events_CrossStatusChange;
+            base.Dispose(disposing);
+        }
+    }
+}
