@@ -78,7 +78,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
                     }
                 }
                 
-                decimal[] values = new decimal[] { up, down };
+                // Same order as OutResultCollection: Down, then UP.
+                decimal[] values = new decimal[] { down, up };
                 List < DrawTypeModel > drawTypeCollection=  new List<DrawTypeModel>();
                 Dictionary<string, decimal> keyValues = new Dictionary<string, decimal>();
                 List<DrawWordModel> drawWords = new List<DrawWordModel>();

@@ -93,13 +93,13 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                             // throws KeyNotFoundException.
                             lastVal = base.ComputeResult[index - 1][this.OutResultCollection[i].Name];
                         }
-                        if (index > days)
+                        if (index >= days)
                         {
                             seven = this.ParentSection.KCollection[index - days].Close;
                         }
-                        // Up to and including index == days, this is a running average of all bars
-                        // 0..index. At index 2 it is (last×2 + close)/3.
-                        if (index <= days)
+                        // Below index == days, this is a running average of all bars 0..index. At
+                        // index 2 it is (last×2 + close)/3.
+                        if (index < days)
                         {
                             eight = ((lastVal * (decimal)index) + m.Close) / (decimal)(index + 1);
                         }
