@@ -20,7 +20,7 @@ namespace Galnelix.Trade.TradeClient
         private PeriodFile[] periodFiles = { new WeekPeriodFile() };
         private PeriodFile periodFile;
         private ProductModel_out product;
-        private string drawLineName;
+        private DrawLineStatus drawLineStatus = new DrawLineStatus();
         private DrawLineBase drawingLine;
         private bool showCross;
         private Point mouse;
@@ -75,8 +75,7 @@ namespace Galnelix.Trade.TradeClient
 
         private void Events_DrawLineRequire(string name)
         {
-            drawLineName = name;
-            drawingLine = null;
+            drawLineStatus = new DrawLineStatus { Name = name, IsNew = true, IsDrawing = true };
         }
 
         private void Events_LineTypeChange(KLineType type)
@@ -241,20 +240,20 @@ namespace Galnelix.Trade.TradeClient
             {
                 return;
             }
-            if (drawLineName != null)
+            if (drawLineStatus.IsDrawing)
             {
-                if (drawingLine == null)
+                if (drawLineStatus.IsNew)
                 {
-                    drawingLine = (DrawLineBase)Activator.CreateInstance(typeof(DrawLineBase).Assembly.GetType(typeof(DrawLineBase).Namespace + "." + drawLineName, true));
-                    drawingLine.ParentSection = section;
+                    drawingLine = (DrawLineBase)Activator.CreateInstance(typeof(DrawLineBase).Assembly.GetType(typeof(DrawLineBase).Namespace + "." + drawLineStatus.Name, true));
+                    drawingLine.ParentSection = drawLineStatus.ParentSection = section;
                     drawingLine.LineColor = GlobalSingleton.CreateInstance().SysSettingColor.TipColor;
+                    drawLineStatus.IsNew = false;
                 }
-                drawingLine.HandlePointCollection.Add(new HandPoint { time = section.XToTime(e.X), Value = section.YToValue(e.Y) });
+                drawingLine.HandlePointCollection.Add(new HandPoint { time = drawingLine.ParentSection.XToTime(e.X), Value = drawingLine.ParentSection.YToValue(e.Y) });
                 if (drawingLine.HandlePointCollection.Count == drawingLine.AllPointCount)
                 {
-                    drawingLine.ParentSection.DrawLineCollection.Add(drawingLine);
-                    drawingLine = null;
-                    drawLineName = null;
+                    drawLineStatus.ParentSection.DrawLineCollection.Add(drawingLine);
+                    drawLineStatus.IsDrawing = false;
                 }
             }
             else

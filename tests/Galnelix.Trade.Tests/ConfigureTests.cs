@@ -65,7 +65,9 @@ namespace Galnelix.Trade.Tests
             List<KlineModel> stored = new WeekPeriodFile().Read(code);
             Assert.Equal(new[] { monday, monday + week, monday + 2 * week }, stored.ConvertAll(k => k.time));
             Assert.Equal(new[] { 1m, 3m, 4m }, stored.ConvertAll(k => k.Close));
-            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(Utilitys.GetUserApplicationPath("x")), "Week", code + ".json")));
+            string path = Path.Combine(Path.GetDirectoryName(Utilitys.GetUserApplicationPath("x")), "Week", code + ".json");
+            Assert.True(File.Exists(path));
+            File.Delete(path);
         }
 
         [Fact]
