@@ -252,6 +252,20 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             return num;
         }
 
+        /// <summary>
+        /// Highest High and lowest Low over the window of at most period bars ending at index.
+        /// </summary>
+        public static void HighLow(List<KlineModel> kcollection, int period, int index, out decimal high, out decimal low)
+        {
+            high = decimal.MinValue;
+            low = decimal.MaxValue;
+            for (int i = Math.Max(0, index - period + 1); i <= index; i++)
+            {
+                high = Math.Max(high, kcollection[i].High);
+                low = Math.Min(low, kcollection[i].Low);
+            }
+        }
+
         public static decimal SMMA(List<decimal> list, int period, int index)
         {
             decimal num = 0M;

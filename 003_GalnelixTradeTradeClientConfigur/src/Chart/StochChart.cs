@@ -41,12 +41,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             int slowing = (int)this.ParameterCollection[2].Value;
             for (int i = num; i < kCollection.Count; i++)
             {
-                decimal low = decimal.MaxValue, high = decimal.MinValue;
-                for (int j = Math.Max(0, i - kPeriod + 1); j <= i; j++)
-                {
-                    low = Math.Min(low, kCollection[j].Low);
-                    high = Math.Max(high, kCollection[j].High);
-                }
+                decimal high, low;
+                ChartUitilty.HighLow(kCollection, kPeriod, i, out high, out low);
                 closeLowBuffer.Add(kCollection[i].Close - low);
                 highLowBuffer.Add(high - low);
                 decimal range = ChartUitilty.SMA(highLowBuffer, slowing, i);

@@ -32,12 +32,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             int period = (int)this.ParameterCollection[0].Value;
             for (int i = num; i < kCollection.Count; i++)
             {
-                decimal low = decimal.MaxValue, high = decimal.MinValue;
-                for (int j = Math.Max(0, i - period + 1); j <= i; j++)
-                {
-                    low = Math.Min(low, kCollection[j].Low);
-                    high = Math.Max(high, kCollection[j].High);
-                }
+                decimal high, low;
+                ChartUitilty.HighLow(kCollection, period, i, out high, out low);
                 // 区间为 0 时为 0
                 decimal value = high == low ? 0 : -100 * (high - kCollection[i].Close) / (high - low);
                 AddComputeRow(new decimal[] { value }, "BrokenLine");
