@@ -22,6 +22,8 @@ namespace Galnelix.Trade.TradeClient
         private ProductModel_out product;
         private DrawLineStatus drawLineStatus = new DrawLineStatus();
         private DrawLineBase drawingLine;
+        private DrawLineBase draggedLine;
+        private int draggedHandle;
         private bool showCross;
         private Point mouse;
 
@@ -95,6 +97,10 @@ namespace Galnelix.Trade.TradeClient
         private void Events_CrossStatusChange(bool isCross)
         {
             showCross = isCross;
+            foreach (Section section in Sections)
+            {
+                section.CrossIndex = isCross ? section.XToIndex(mouse.X) : -1;
+            }
             Invalidate();
         }
 
@@ -211,16 +217,28 @@ namespace Galnelix.Trade.TradeClient
             if (showCross && current != null)
             {
                 using (Pen pen = new Pen(colors.CrossColor))
-                using (Brush tipBack = new SolidBrush(colors.CrossTipBgColor))
-                using (Brush tip = new SolidBrush(colors.CrossTipColor))
                 {
                     e.Graphics.DrawLine(pen, 0, mouse.Y, ClientSize.Width, mouse.Y);
                     e.Graphics.DrawLine(pen, mouse.X, 0, mouse.X, ClientSize.Height);
-                    string text = current.YToValue(mouse.Y).ToString("0.####");
-                    SizeF size = e.Graphics.MeasureString(text, Font);
-                    e.Graphics.FillRectangle(tipBack, ClientSize.Width - size.Width - 2, mouse.Y - size.Height / 2, size.Width + 2, size.Height);
-                    e.Graphics.DrawString(text, Font, tip, ClientSize.Width - size.Width - 1, mouse.Y - size.Height / 2);
                 }
+                string value = current.YToValue(mouse.Y).ToString("0.####");
+                SizeF size = e.Graphics.MeasureString(value, Font);
+                DrawCrossTip(e.Graphics, value, ClientSize.Width - size.Width - 2, mouse.Y - size.Height / 2);
+                string time = Utilitys.UnixToTime(current.XToTime(mouse.X)).ToString("yyyy-MM-dd HH:mm");
+                size = e.Graphics.MeasureString(time, Font);
+                DrawCrossTip(e.Graphics, time, mouse.X - size.Width / 2, ClientSize.Height - size.Height);
+            }
+        }
+
+        private void DrawCrossTip(Graphics g, string text, float x, float y)
+        {
+            SysSettingColor colors = GlobalSingleton.CreateInstance().SysSettingColor;
+            SizeF size = g.MeasureString(text, Font);
+            using (Brush tipBack = new SolidBrush(colors.CrossTipBgColor))
+            using (Brush tip = new SolidBrush(colors.CrossTipColor))
+            {
+                g.FillRectangle(tipBack, x, y, size.Width + 2, size.Height);
+                g.DrawString(text, Font, tip, x + 1, y);
             }
         }
 
@@ -230,7 +248,7 @@ namespace Galnelix.Trade.TradeClient
         }
 
         /// <summary>
-        /// 画线时依次放下控制点；否则选中点中的分区、图表和画线
+        /// 画线时依次放下控制点；否则选中点中的分区、图表和画线，点中画线的控制点时开始拖动它
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
@@ -262,7 +280,16 @@ namespace Galnelix.Trade.TradeClient
                 {
                     s.IsSelected = s == section;
                     s.ChartCollection.ForEach(c => c.IsSelected = s == section && c.HitTest(e.X, e.Y));
-                    s.DrawLineCollection.ForEach(l => l.IsSelected = s == section && l.HitTest(e.X, e.Y));
+                    foreach (DrawLineBase line in s.DrawLineCollection)
+                    {
+                        int handle = s == section ? line.GetHandle(e.X, e.Y) : -1;
+                        line.IsSelected = s == section && (handle > -1 || line.HitTest(e.X, e.Y));
+                        if (handle > -1)
+                        {
+                            draggedLine = line;
+                            draggedHandle = handle;
+                        }
+                    }
                 }
             }
             Invalidate();
@@ -272,10 +299,45 @@ namespace Galnelix.Trade.TradeClient
         {
             base.OnMouseMove(e);
             mouse = e.Location;
-            if (showCross)
+            if (draggedLine != null && e.Button == MouseButtons.Left)
             {
+                HandPoint point = draggedLine.HandlePointCollection[draggedHandle];
+                point.time = draggedLine.ParentSection.XToTime(e.X);
+                point.Value = draggedLine.ParentSection.YToValue(e.Y);
                 Invalidate();
             }
+            if (showCross)
+            {
+                foreach (Section section in Sections)
+                {
+                    section.CrossIndex = section.XToIndex(e.X);
+                }
+                Invalidate();
+            }
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            draggedLine = null;
+        }
+
+        /// <summary>
+        /// 双击选中的图表时打开其参数对话框
+        /// </summary>
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            ChartBase chart = Sections.SelectMany(s => s.ChartCollection).FirstOrDefault(c => c.IsSelected);
+            if (chart == null || chart.ParameterCollection.Count == 0)
+            {
+                return;
+            }
+            using (ChartParameterForm form = new ChartParameterForm(chart))
+            {
+                form.ShowDialog(this);
+            }
+            Invalidate();
         }
 
         protected override void Dispose(bool disposing)

@@ -33,6 +33,10 @@ namespace Galnelix.Trade.TradeClient.Configure
         /// 主图显示的商品名称
         /// </summary>
         public string ProductName { get; set; }
+        /// <summary>
+        /// 十字光标所在K线的序号，图例显示该K线的值；-1 时显示最后一根
+        /// </summary>
+        public int CrossIndex { get; set; } = -1;
         public List<ChartBase> ChartCollection { get; } = new List<ChartBase>();
         public List<DrawLineBase> DrawLineCollection { get; } = new List<DrawLineBase>();
 
@@ -72,6 +76,14 @@ namespace Galnelix.Trade.TradeClient.Configure
         }
 
         /// <summary>
+        /// X 处的K线序号
+        /// </summary>
+        public int XToIndex(int x)
+        {
+            return Math.Max(0, Math.Min(KCollection.Count - 1, FirstVisibleIndex + (x - Left) / (KWidth + KSpace)));
+        }
+
+        /// <summary>
         /// X 处的K线时间
         /// </summary>
         public uint XToTime(int x)
@@ -80,8 +92,7 @@ namespace Galnelix.Trade.TradeClient.Configure
             {
                 return 0;
             }
-            int index = FirstVisibleIndex + (x - Left) / (KWidth + KSpace);
-            return KCollection[Math.Max(0, Math.Min(KCollection.Count - 1, index))].time;
+            return KCollection[XToIndex(x)].time;
         }
 
         public decimal ValueToY(decimal value)

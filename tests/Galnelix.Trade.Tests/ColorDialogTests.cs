@@ -87,39 +87,20 @@ namespace Galnelix.Trade.Tests
         public void AddedScheme_IsSavedWithAllColoursAndComesBack()
         {
             var messages = new List<string>();
-            Exception failure = null;
             Color picked;
             using (SystemOptionConfigForm form = new SystemOptionConfigForm())
             {
                 form.Show();
                 picked = PickColor(form, 0, 5, 4);
-                Timer timer = new Timer { Interval = 50 };
-                timer.Tick += (s, e) =>
+                ClientTests.WithDialog<AddColorSolutionForm>(() => Press(form, "buttonAddColorSulotion"), add =>
                 {
-                    AddColorSolutionForm add = Application.OpenForms.OfType<AddColorSolutionForm>().FirstOrDefault();
-                    if (add == null)
+                    foreach (string name in new[] { " ", "明亮白", "我的方案" })
                     {
-                        return;
+                        ClientTests.Find(add, "textBoxName").Text = name;
+                        Press(add, "ok");
+                        messages.Add(add.Visible ? ClientTests.Find(add, "labelMessage").Text : "closed");
                     }
-                    timer.Stop();
-                    try
-                    {
-                        foreach (string name in new[] { " ", "明亮白", "我的方案" })
-                        {
-                            ClientTests.Find(add, "textBoxName").Text = name;
-                            Press(add, "ok");
-                            messages.Add(add.Visible ? ClientTests.Find(add, "labelMessage").Text : "closed");
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        failure = ex;
-                        add.Close();
-                    }
-                };
-                timer.Start();
-                Press(form, "buttonAddColorSulotion");
-                Assert.Null(failure);
+                });
                 Assert.Equal(new[] { "请输入方案名称", "方案名称已存在", "closed" }, messages);
                 Assert.Equal("我的方案", ((ComboBox)ClientTests.Find(form, "comboBoxColorSolutions")).SelectedItem);
                 Assert.Equal(picked, ClientTests.Find(form, "colorPanel").BackColor);

@@ -163,9 +163,10 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 float legendX = section.Left + 2;
                 float legendY = section.Top + 2 + 14 * section.ChartCollection.IndexOf(this);
                 legendX = DrawLegend(g, font, DisplayName, colors.TipColor, legendX, legendY);
-                if (DrawWordCollection.Count > 0)
+                int legendIndex = section.CrossIndex >= 0 && section.CrossIndex < DrawWordCollection.Count ? section.CrossIndex : DrawWordCollection.Count - 1;
+                if (legendIndex >= 0)
                 {
-                    foreach (DrawWordModel word in DrawWordCollection[DrawWordCollection.Count - 1])
+                    foreach (DrawWordModel word in DrawWordCollection[legendIndex])
                     {
                         legendX = DrawLegend(g, font, word.Name + ":" + word.Value.ToString("0.####"), word.DrawColor, legendX, legendY);
                     }
