@@ -97,9 +97,17 @@ namespace Galnelix.Trade.TradeClient
         private void Events_CrossStatusChange(bool isCross)
         {
             showCross = isCross;
+            UpdateCrossIndex();
+        }
+
+        /// <summary>
+        /// 十字光标打开时各分区的图例取鼠标处的K线，关闭时取最后一根
+        /// </summary>
+        private void UpdateCrossIndex()
+        {
             foreach (Section section in Sections)
             {
-                section.CrossIndex = isCross ? section.XToIndex(mouse.X) : -1;
+                section.CrossIndex = showCross ? section.XToIndex(mouse.X) : -1;
             }
             Invalidate();
         }
@@ -223,17 +231,16 @@ namespace Galnelix.Trade.TradeClient
                 }
                 string value = current.YToValue(mouse.Y).ToString("0.####");
                 SizeF size = e.Graphics.MeasureString(value, Font);
-                DrawCrossTip(e.Graphics, value, ClientSize.Width - size.Width - 2, mouse.Y - size.Height / 2);
+                DrawCrossTip(e.Graphics, value, size, ClientSize.Width - size.Width - 2, mouse.Y - size.Height / 2);
                 string time = Utilitys.UnixToTime(current.XToTime(mouse.X)).ToString("yyyy-MM-dd HH:mm");
                 size = e.Graphics.MeasureString(time, Font);
-                DrawCrossTip(e.Graphics, time, mouse.X - size.Width / 2, ClientSize.Height - size.Height);
+                DrawCrossTip(e.Graphics, time, size, mouse.X - size.Width / 2, ClientSize.Height - size.Height);
             }
         }
 
-        private void DrawCrossTip(Graphics g, string text, float x, float y)
+        private void DrawCrossTip(Graphics g, string text, SizeF size, float x, float y)
         {
             SysSettingColor colors = GlobalSingleton.CreateInstance().SysSettingColor;
-            SizeF size = g.MeasureString(text, Font);
             using (Brush tipBack = new SolidBrush(colors.CrossTipBgColor))
             using (Brush tip = new SolidBrush(colors.CrossTipColor))
             {
@@ -308,11 +315,7 @@ namespace Galnelix.Trade.TradeClient
             }
             if (showCross)
             {
-                foreach (Section section in Sections)
-                {
-                    section.CrossIndex = section.XToIndex(e.X);
-                }
-                Invalidate();
+                UpdateCrossIndex();
             }
         }
 
