@@ -10,8 +10,6 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
     /// </summary>
     public class ASIChart : ChartBase
     {
-        private List<decimal> asiBuffer = new List<decimal>();
-
         public ASIChart()
         {
             this.DisplayName = "ASI";
@@ -27,7 +25,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
 
         protected override void Compute(int num)
         {
-            num = TrimFrom(num, asiBuffer);
+            num = TrimFrom(num);
             List<KlineModel> kCollection = this.ParentSection.KCollection;
             decimal limit = this.ParameterCollection[0].Value;
             for (int i = num; i < kCollection.Count; i++)
@@ -46,8 +44,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                         si = 50 * (k.Close - last.Close + (k.Close - k.Open) / 2 + (last.Close - last.Open) / 4) / r * Math.Max(a, b) / limit;
                     }
                 }
-                asiBuffer.Add((i > 0 ? asiBuffer[i - 1] : 0) + si);
-                AddComputeRow(new decimal[] { asiBuffer[i] }, "BrokenLine");
+                AddComputeRow(new decimal[] { (i > 0 ? ComputeResult[i - 1]["ASI"] : 0) + si }, "BrokenLine");
             }
         }
     }

@@ -10,7 +10,6 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
     /// </summary>
     public class SARChart : ChartBase
     {
-        private List<decimal> sarBuffer = new List<decimal>();
         private List<decimal> epBuffer = new List<decimal>();
         private List<decimal> afBuffer = new List<decimal>();
         private List<bool> upBuffer = new List<bool>();
@@ -32,7 +31,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
 
         protected override void Compute(int num)
         {
-            num = TrimFrom(num, sarBuffer, epBuffer, afBuffer, upBuffer);
+            num = TrimFrom(num, epBuffer, afBuffer, upBuffer);
             List<KlineModel> kCollection = this.ParentSection.KCollection;
             decimal step = this.ParameterCollection[0].Value;
             decimal maximum = this.ParameterCollection[1].Value;
@@ -46,7 +45,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                     ep = epBuffer[i - 1];
                     af = afBuffer[i - 1];
                     up = upBuffer[i - 1];
-                    sar = sarBuffer[i - 1] + af * (ep - sarBuffer[i - 1]);
+                    decimal lastSar = ComputeResult[i - 1]["SAR"];
+                    sar = lastSar + af * (ep - lastSar);
                     KlineModel last = kCollection[i - 1], beforeLast = kCollection[Math.Max(0, i - 2)];
                     if (up)
                     {
@@ -81,7 +81,6 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                         }
                     }
                 }
-                sarBuffer.Add(sar);
                 epBuffer.Add(ep);
                 afBuffer.Add(af);
                 upBuffer.Add(up);

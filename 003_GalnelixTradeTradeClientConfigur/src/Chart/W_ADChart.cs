@@ -10,8 +10,6 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
     /// </summary>
     public class W_ADChart : ChartBase
     {
-        private List<decimal> adBuffer = new List<decimal>();
-
         public W_ADChart()
         {
             this.DisplayName = "W&AD";
@@ -25,7 +23,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
 
         protected override void Compute(int num)
         {
-            num = TrimFrom(num, adBuffer);
+            num = TrimFrom(num);
             List<KlineModel> kCollection = this.ParentSection.KCollection;
             for (int i = num; i < kCollection.Count; i++)
             {
@@ -42,9 +40,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                     {
                         ad = k.Close - Math.Max(k.High, lastClose);
                     }
-                    ad += adBuffer[i - 1];
+                    ad += ComputeResult[i - 1]["W_AD"];
                 }
-                adBuffer.Add(ad);
                 AddComputeRow(new decimal[] { ad }, "BrokenLine");
             }
         }
