@@ -29,23 +29,21 @@ namespace Galnelix.Trade.TradeServerStandIn
         }
     }
 
-    public class ProductCategoryLoaderController : StandInController<ModelInBase>
+    /// <summary>
+    /// Data/ 中一个 JSON 文件里的整个列表
+    /// </summary>
+    public class ListFileController<T> : StandInController<ModelInBase>
     {
-        public ProductCategoryLoaderController(string dataFolder) : base(dataFolder) { }
+        private string fileName;
 
-        public override ModelOutBase Process(ModelInBase model)
+        public ListFileController(string dataFolder, string fileName) : base(dataFolder)
         {
-            return JsonConvert.DeserializeObject<ListModel_out<ProductCategoryModel_out>>(File.ReadAllText(Path.Combine(dataFolder, "categories.json")));
+            this.fileName = fileName;
         }
-    }
-
-    public class ProductLoaderController : StandInController<ModelInBase>
-    {
-        public ProductLoaderController(string dataFolder) : base(dataFolder) { }
 
         public override ModelOutBase Process(ModelInBase model)
         {
-            return JsonConvert.DeserializeObject<ListModel_out<ProductModel_out>>(File.ReadAllText(Path.Combine(dataFolder, "products.json")));
+            return JsonConvert.DeserializeObject<ListModel_out<T>>(File.ReadAllText(Path.Combine(dataFolder, fileName)));
         }
     }
 

@@ -6,6 +6,7 @@ using System.Configuration;
 using System.IO;
 using Galnelix.Framework.Communication;
 using Galnelix.Framework.WinFormMVC;
+using Galnelix.Trade.Server.Model;
 using Galnelix.Trade.TradeClient.Configure;
 
 namespace Galnelix.Trade.TradeServerStandIn
@@ -21,8 +22,8 @@ namespace Galnelix.Trade.TradeServerStandIn
             string dataFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
             Dictionary<string, ServerController> controllers = new Dictionary<string, ServerController>
             {
-                { "ProductCategoryLoader", new ProductCategoryLoaderController(dataFolder) },
-                { "ProductLoader", new ProductLoaderController(dataFolder) },
+                { "ProductCategoryLoader", new ListFileController<ProductCategoryModel_out>(dataFolder, "categories.json") },
+                { "ProductLoader", new ListFileController<ProductModel_out>(dataFolder, "products.json") },
                 { "KlineLoader", new KlineLoaderController(dataFolder) },
             };
             TCPServer server = new TCPServer(port, 100, TCPSingleton.Version);
