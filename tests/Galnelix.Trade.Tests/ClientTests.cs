@@ -325,6 +325,30 @@ namespace Galnelix.Trade.Tests
         }
 
         [Fact]
+        public void SteepGannFan_ClickAboveItsOriginInTheSectionSelectsOnlyByItsHandle()
+        {
+            using (MainForm form = OpenWithBars())
+            {
+                GlobalEventSingleton.CreateInstance().SetDrawLineRequire("DrawUpGannLine");
+                Section main = form.Chart.MainSection;
+                int first = main.FirstVisibleIndex;
+                Point origin = new Point(main.IndexToX(first + 20), main.Top + main.Height - 40);
+                Point second = new Point(main.IndexToX(first + 30), main.Top + 20);
+                Mouse(form.Chart, "Down", origin);
+                Mouse(form.Chart, "Down", second);
+                DrawLineBase fan = main.DrawLineCollection.Single();
+                form.Chart.Refresh();
+
+                // Between the ×1 and ×2 rays, inside the fan's bounds; the ×8 ray runs far above the section's top.
+                Mouse(form.Chart, "Down", new Point(origin.X + (second.X - origin.X) / 4, origin.Y - 3 * (origin.Y - second.Y) / 8));
+                Assert.False(fan.IsSelected);
+                Mouse(form.Chart, "Down", second);
+                Assert.True(fan.IsSelected);
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void LineTypeGridAndCross_Switch()
         {
             GlobalEventSingleton events = GlobalEventSingleton.CreateInstance();

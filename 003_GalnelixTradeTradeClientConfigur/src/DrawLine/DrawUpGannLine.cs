@@ -62,10 +62,15 @@ namespace Galnelix.Trade.TradeClient.Configure.DrawLine
                             {
                                 double tan1 = tan * ratioarray[j];
                                 // c1 is the intercept that makes each ray pass through m1, and the
-                                // endpoint evaluates that ray at xend.
+                                // endpoint evaluates that ray at xend, or where it leaves the section
+                                // through its top, since only clicks inside the section are tested.
                                 double c1 = m1.Y - tan1 * m1.X;
 
                                 PointF endpoint = new PointF(xend, (float)(tan1 * xend + c1));
+                                if (endpoint.Y < ParentSection.Top)
+                                {
+                                    endpoint = new PointF((float)((ParentSection.Top - c1) / tan1), ParentSection.Top);
+                                }
                                 gp.AddLine(new PointF(m1.X, m1.Y), endpoint);
                             }
                             gp.Widen(p);
