@@ -46,6 +46,11 @@ namespace Galnelix.Framework.Communication
     internal class BagHead
     {
         /// <summary>
+        /// 数据包的最大长度 64M
+        /// </summary>
+        public const int MaxLength = 64 * 1024 * 1024;
+
+        /// <summary>
         /// 数据包的长度
         /// </summary>
         private int _Length;
@@ -96,8 +101,8 @@ namespace Galnelix.Framework.Communication
             //业务类型
             int type = BitConverter.ToInt32(buf, 8);
 
-            //判断版本
-            if (ver == version && length >= 0)
+            //判断版本和长度
+            if (ver == version && length >= 0 && length <= MaxLength)
             {
                 try
                 {
@@ -292,7 +297,7 @@ namespace Galnelix.Framework.Communication
         public void Connect()
         {
             Socket skt = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            IPAddress[] hs = Dns.GetHostAddresses(this.host);
+            IPAddress[] hs = Dns.GetHostAddresses(this.host).Where(a => a.AddressFamily == AddressFamily.InterNetwork).ToArray();
             if (hs.Length > 0)
             {
                 IPEndPoint ipe = new IPEndPoint(hs[r.Next(0, hs.Length)], this.port);
@@ -311,11 +316,11 @@ namespace Galnelix.Framework.Communication
                 {
                     //关闭连接
                     skt.Close();
-                    skt = null;
                     if (ConnectFail != null)
                     {
                         ConnectFail(skt);
                     }
+                    skt = null;
                 }
             }
         }
@@ -378,6 +383,11 @@ namespace Galnelix.Framework.Communication
                         sp.Start();
                         //接收数据包
                         byte[] receiveBuffer = Receive(skt, bodyHead.Length);
+                        if (receiveBuffer == null)
+                        {
+                            //连接已关闭，数据不完整
+                            return;
+                        }
                         ReceiveData data = new ReceiveData();
                         data.Type = bodyHead.Type;
                         data.Data = System.Text.Encoding.UTF8.GetString(receiveBuffer);
@@ -408,6 +418,15 @@ namespace Galnelix.Framework.Communication
                         //skt已经被释放，不能再读
                     }
                 }
+                else
+                {
+                    //连接已关闭
+                    ShutDown(skt);
+                    if (ConnectFail != null)
+                    {
+                        ConnectFail(skt);
+                    }
+                }
             }
             catch
             {
@@ -419,7 +438,7 @@ namespace Galnelix.Framework.Communication
         /// </summary>
         /// <param name="skt">Socket</param>
         /// <param name="length">需要读取的长度</param>
-        /// <returns>数据信息</returns>
+        /// <returns>数据信息，连接关闭时为 null</returns>
         private byte[] Receive(Socket skt, int length)
         {
             MemoryStream receiveBuffer = new MemoryStream();
@@ -443,6 +462,7 @@ namespace Galnelix.Framework.Communication
                         {
                             SendFail(skt, null);
                         }
+                        return null;
                     }
                     else
                     {
@@ -460,7 +480,7 @@ namespace Galnelix.Framework.Communication
                 {
                     SendFail(skt, null);
                 }
-
+                return null;
             }
 
             return receiveBuffer.ToArray();
@@ -639,7 +659,7 @@ namespace Galnelix.Framework.Communication
                 skt.Bind(ipe);
                 skt.Listen(this.backlog);
 
-                while (true)
+                while (this.IsRunning)
                 {
                     //创建AcceptCallback委托，用于异步返回调用
                     //首次异步调用skt的accept方法，指定AcceptCallback为回调函数
@@ -650,6 +670,8 @@ namespace Galnelix.Framework.Communication
             }
             catch (Exception)
             {
+                //绑定或监听失败，由调用者处理
+                throw;
             }
         }
 
@@ -661,8 +683,16 @@ namespace Galnelix.Framework.Communication
         {
             //取出传递的连接
             Socket acceptSkt = (Socket)ar.AsyncState;
-            //获得客户端连接
-            Socket client = acceptSkt.EndAccept(ar);
+            //获得客户端连接，客户端在接入时断开则放弃
+            Socket client;
+            try
+            {
+                client = acceptSkt.EndAccept(ar);
+            }
+            catch
+            {
+                return;
+            }
 
             StateObject so = new StateObject();
             so.workSocket = client;
@@ -744,6 +774,8 @@ namespace Galnelix.Framework.Communication
                         catch
                         {
                         }
+                        //连接已关闭，不再接收
+                        return;
                     }
                     else
                     {
@@ -751,6 +783,11 @@ namespace Galnelix.Framework.Communication
                         sp.Start();
                         //接收数据包
                         byte[] receiveBuffer = Receive(skt, bodyHead.Length);
+                        if (receiveBuffer == null)
+                        {
+                            //连接已关闭，数据不完整
+                            return;
+                        }
                         ReceiveData data = new ReceiveData();
                         data.Type = bodyHead.Type;
                         data.Data = System.Text.Encoding.UTF8.GetString(receiveBuffer);
@@ -786,6 +823,15 @@ namespace Galnelix.Framework.Communication
                         }
                     }
                 }
+                else
+                {
+                    //连接已关闭
+                    ShutDown(skt);
+                    if (CloseSocket != null)
+                    {
+                        CloseSocket(skt);
+                    }
+                }
             }
             catch
             {
@@ -797,7 +843,7 @@ namespace Galnelix.Framework.Communication
         /// </summary>
         /// <param name="skt">Socket</param>
         /// <param name="length">需要读取的长度</param>
-        /// <returns>数据信息</returns>
+        /// <returns>数据信息，连接关闭时为 null</returns>
         private byte[] Receive(Socket skt, int length)
         {
             MemoryStream receiveBuffer = new MemoryStream();
@@ -821,6 +867,7 @@ namespace Galnelix.Framework.Communication
                         {
                             CloseSocket(skt);
                         }
+                        return null;
                     }
                     else
                     {
@@ -838,6 +885,7 @@ namespace Galnelix.Framework.Communication
                 {
                     CloseSocket(skt);
                 }
+                return null;
             }
 
             return receiveBuffer.ToArray();

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -71,6 +73,50 @@ namespace Galnelix.Trade.Tests
             var raw = new TcpClient("127.0.0.1", port);
             new TCPClient("127.0.0.1", port, 9).Send(raw.Client, 1, "x");
             Assert.True(closed.WaitOne(5000));
+        }
+
+        [Fact]
+        public void ServerClose_IsRaisedOnceAndNothingDelivered_WhenThePeerLeavesOrSendsAnOversizedHeader()
+        {
+            int port = FreePort();
+            TCPServer server = StartServer(port, 3);
+            Assert.Throws<SocketException>(() => new TCPServer(port, 10, 3).Listen());
+            int closes = 0, received = 0;
+            server.CloseSocket += skt => Interlocked.Increment(ref closes);
+            server.ReceiveData += (skt, data, speed) => Interlocked.Increment(ref received);
+
+            new TcpClient("127.0.0.1", port).Close();
+            Assert.True(SpinWait.SpinUntil(() => closes == 1, 5000));
+
+            var cut = new TcpClient("127.0.0.1", port);
+            cut.Client.Send(Header(100, 3, 1).Concat(new byte[10]).ToArray());
+            cut.Close();
+            Assert.True(SpinWait.SpinUntil(() => closes == 2, 5000));
+
+            var oversized = new TcpClient("127.0.0.1", port);
+            oversized.Client.Send(Header(int.MaxValue, 3, 1));
+            Assert.True(SpinWait.SpinUntil(() => closes == 3, 5000));
+            Thread.Sleep(300);
+            Assert.Equal(3, closes);
+            Assert.Equal(0, received);
+        }
+
+        [Fact]
+        public void ClientConnectFail_IsRaisedWhenTheServerCloses()
+        {
+            int port = FreePort();
+            TCPServer server = StartServer(port, 3);
+            server.Accept += skt => server.ShutDown(skt);
+            var client = new TCPClient("127.0.0.1", port, 3);
+            var failed = new ManualResetEvent(false);
+            client.ConnectFail += skt => failed.Set();
+            client.Connect();
+            Assert.True(failed.WaitOne(5000));
+        }
+
+        private static byte[] Header(int length, int version, int type)
+        {
+            return BitConverter.GetBytes(length).Concat(BitConverter.GetBytes(version)).Concat(BitConverter.GetBytes(type)).ToArray();
         }
     }
 }
