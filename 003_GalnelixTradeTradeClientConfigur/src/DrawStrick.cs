@@ -28,6 +28,8 @@ namespace Galnelix.Trade.TradeClient.Configure
             
             
             using (Pen linePen = new Pen(color, 8))
+            using (Pen pen = new Pen(color))
+            using (Brush brush = new SolidBrush(color))
             using (GraphicsPath gp = new GraphicsPath())
             {
                 foreach (string key in keyCollection)
@@ -37,19 +39,20 @@ namespace Galnelix.Trade.TradeClient.Configure
                     // Zero-height bars are skipped entirely, including their marker and their hit
                     // region.
                     if (point.Y == Basepoint.Y) continue;
-                    g.DrawLine(new Pen(color), point, Basepoint);
-                    gp.AddLine(point, Basepoint);
+                    g.DrawLine(pen, point, Basepoint);
                     // All bars share one path, so one Region for the whole series is returned.
-                    gp.Widen(linePen);
+                    gp.AddLine(point, Basepoint);
                     if (Chart.IsSelected)
                     {
                         // A marker is drawn only where float x lands exactly on the marker grid.
                         if ((x - controlPointX) % interX == 0)
                         {
-                            g.FillRectangle(new SolidBrush(color), x -2, (float)value[key].Y -2 , 4, 4);
+                            g.FillRectangle(brush, x -2, (float)value[key].Y -2 , 4, 4);
                         }
                     }
                 }
+                // The path is widened once, after all its bars are added.
+                gp.Widen(linePen);
                 region.Add(new Region(gp));
             }
         }

@@ -55,20 +55,20 @@ namespace Galnelix.Trade.Tests
             yield return new object[] { "KChart", new decimal[0], 5, new[] { "Open", "13", "High", "14", "Low", "10", "Close", "11" } };
             yield return new object[] { "MA", new[] { 3m, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, 2, new[] { "MA3", "12" } };
             yield return new object[] { "MA", new[] { 3m, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, 5, new[] { "MA3", "12.666667" } };
-            yield return new object[] { "Bands", new[] { 3m }, 5, new[] { "up", "14.911001", "middle", "12.666667" } };
+            yield return new object[] { "Bands", new[] { 3m }, 5, new[] { "up", "15.161105", "middle", "12.666667" } };
             yield return new object[] { "Env", new[] { 3m, 0.1m }, 5, new[] { "up", "12.679333", "down", "12.654" } };
             yield return new object[] { "CHV", new[] { 3m, 3 }, 5, new[] { "CHV", "20.652174" } };
             yield return new object[] { "Dem", new[] { 3m }, 5, new[] { "Dem", "0.5" } };
             yield return new object[] { "DPO", new[] { 3m }, 5, new[] { "DPO", "-1.666667" } };
-            yield return new object[] { "Bars", new[] { 3m }, 5, new[] { "Bars", "-2" } };
-            yield return new object[] { "Bulls", new[] { 3m }, 5, new[] { "Bulls", "2" } };
+            yield return new object[] { "Bars", new[] { 3m }, 5, new[] { "Bars", "2" } };
+            yield return new object[] { "Bulls", new[] { 3m }, 5, new[] { "Bulls", "-2" } };
             yield return new object[] { "Momentum", new[] { 3m }, 5, new[] { "Momentum", "78.571429" } };
             yield return new object[] { "MACD", new[] { 6m, 3, 2 }, 5, new[] { "DIFF", "-0.098352", "DEA", "0.096196", "MACD", "-0.389096" } };
             yield return new object[] { "OsMA", new[] { 3m, 6, 2 }, 5, new[] { "osMA", "-0.194548" } };
             yield return new object[] { "CCI", new[] { 3m }, 5, new[] { "CCI", "-60" } };
             yield return new object[] { "Awesome", new decimal[0], 5, new[] { "UP", "0.383333", "Down", "0" } };
             yield return new object[] { "KDJ", new[] { 3m }, 5, new[] { "K", "37.621399", "D", "36.66118", "J", "39.541838" } };
-            yield return new object[] { "MassIndex", new[] { 3m, 3, 3 }, 5, new[] { "MassIndex", "1.035999" } };
+            yield return new object[] { "MassIndex", new[] { 3m, 3, 3 }, 5, new[] { "MassIndex", "3.06165" } };
         }
 
         [Theory]
@@ -82,6 +82,18 @@ namespace Galnelix.Trade.Tests
             for (int i = 0; i < expected.Length; i += 2)
             {
                 Assert.Equal(double.Parse(expected[i + 1]), (double)chart.ComputeResult[bar][expected[i]], 5);
+            }
+        }
+
+        [Fact]
+        public void LeadingBarsWithoutRange_GiveZeroInsteadOfDividingByZero()
+        {
+            List<KlineModel> bars = Bars(new[] { 10m, 10, 10, 10 }, new[] { 10m, 10, 10, 10 }, new[] { 11m, 14, 10, 13 });
+            foreach (string name in new[] { "CHV", "MassIndex" })
+            {
+                ChartBase chart = Compute(name, bars);
+                Assert.Equal(3, chart.ComputeResult.Count);
+                Assert.Equal(0m, chart.ComputeResult[1][name]);
             }
         }
 

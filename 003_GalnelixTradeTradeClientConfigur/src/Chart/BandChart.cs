@@ -79,9 +79,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
                     
                     for (int j = begin; j <= i; j++)
                     {
-                        // Each close is measured against the average of its own candle, not the
-                        // current candle's average.
-                        decimal temp2 = kCollection[j].Close - MovingBuffer[j];
+                        // Each close is measured against the current candle's average.
+                        decimal temp2 = kCollection[j].Close - sma;
                         temp += temp2 * temp2;
                     }
                     // The sum is always divided by period, even when the window is shorter. For

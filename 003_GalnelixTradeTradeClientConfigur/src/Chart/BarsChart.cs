@@ -52,8 +52,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
                 decimal ema = ChartUitilty.EMA(kCollection, period, i);
                 this.tempBuffer.Add(ema);
                 // tempBuffer[i] is the value just added, which holds only because the buffer was
-                // truncated to num first. For example, Low 98 against an average of 100 gives -2.
-                decimal value = kline.Low - tempBuffer[i];
+                // truncated to num first. For example, High 105 against an average of 100 gives 5.
+                decimal value = kline.High - tempBuffer[i];
                
                 List < DrawTypeModel > drawTypeCollection=  new List<DrawTypeModel>();
                

@@ -53,8 +53,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
                 Galnelix.Trade.Server.Model.KlineModel kline = this.ParentSection.KCollection[i];
 
                 // tempBuffer[i] is the value just added, which holds only because the buffer was
-                // truncated to num first. For example, High 105 against an average of 100 gives 5.
-                decimal value = kline.High - tempBuffer[i];
+                // truncated to num first. For example, Low 98 against an average of 100 gives -2.
+                decimal value = kline.Low - tempBuffer[i];
 
                 List < DrawTypeModel > drawTypeCollection=  new List<DrawTypeModel>();
                

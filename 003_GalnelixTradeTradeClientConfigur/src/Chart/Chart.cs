@@ -126,15 +126,16 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 {
                     items.Add(kcollection[0].Close);
                 }
-                else if (i <= period)
+                else if (i < period)
                 {
-                    // Until i exceeds period, each value is the running mean of all values so far.
+                    // Until i reaches period, each value is the running mean of all values so far.
                     // At i = 2 that is (v0+v1+v2)/3.
                     items.Add(((items[i - 1] * i) + kcollection[i].Close) / ((decimal)(i + 1)));
                 }
                 else
                 {
-                    items.Add((((items[i - 1] * period) - items[i - period]) + kcollection[i].Close) / ((decimal)period));
+                    // The window slides: the close leaving it is taken out, the new one added.
+                    items.Add((((items[i - 1] * period) - kcollection[i - period].Close) + kcollection[i].Close) / ((decimal)period));
                 }
             }
             return items;
@@ -149,14 +150,14 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 {
                     items.Add(list[0]);
                 }
-                else if (i <= period)
+                else if (i < period)
                 {
-                    // Until i exceeds period, each value is the running mean of all values so far.
+                    // Until i reaches period, each value is the running mean of all values so far.
                     items.Add(((items[i - 1] * i) + list[i]) / ((decimal)(i + 1)));
                 }
                 else
                 {
-                    items.Add((((items[i - 1] * period) - items[i - period]) + list[i]) / ((decimal)period));
+                    items.Add((((items[i - 1] * period) - list[i - period]) + list[i]) / ((decimal)period));
                 }
             }
             return items;
@@ -369,9 +370,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 decimal num7 = ChartUitilty.EMA(HL, period, num6);
                 // Divides by the smoothed range num4 - 1 bars back, so with a ROC period of 10,
                 // bar 25 is compared with bar 16. If that smoothed range is zero, for example when
-                // every bar so far has High equal to Low, the decimal division throws
-                // DivideByZeroException.
-                decimal result = ((eMAClose - num7) / num7) * 100M;
+                // every bar so far has High equal to Low, the result is 0.
+                decimal result = num7 == 0M ? 0M : ((eMAClose - num7) / num7) * 100M;
                 List<DrawTypeModel> list2 = new List<DrawTypeModel>();
                 Dictionary<string, decimal> item = new Dictionary<string, decimal>();
                 List<DrawWordModel> list3 = new List<DrawWordModel>();

@@ -63,11 +63,12 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 decimal d00 = ChartUitilty.EMA(highLowArray, a, j);
                 emaHighLowArray.Add(d00);
                 decimal d01 = ChartUitilty.EMA(emaHighLowArray, b, j);
-                // This is the ratio of the single EMA of the range to its double EMA.
-                decimal d02 = d00 / d01;
+                // This is the ratio of the single EMA of the range to its double EMA; leading bars
+                // whose High equals Low leave both at zero, and the ratio is then 0.
+                decimal d02 = d01 == 0 ? 0 : d00 / d01;
                 ema3Array.Add(d02);
-                // The third parameter is used here as an EMA period, not as a summing window.
-                decimal sumVal = ChartUitilty.EMA(ema3Array, sumDay, j);
+                // The ratios of the last sumDay bars, up to this one, are summed.
+                decimal sumVal = ema3Array.Skip(Math.Max(0, j - sumDay + 1)).Sum();
                 List<DrawTypeModel> drawType = new List<DrawTypeModel>();
                 Dictionary<string, decimal> dic = new Dictionary<string, decimal>();
                 List<DrawWordModel> wordsList = new List<DrawWordModel>();

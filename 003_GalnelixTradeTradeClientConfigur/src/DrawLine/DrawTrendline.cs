@@ -31,9 +31,11 @@ namespace Galnelix.Trade.TradeClient.Configure.DrawLine
                     {
                         gp.AddLine(m1, m2);
                         gp.Widen(p);
-                        Region areaToFill = new Region(gp);
-                        // Both tests are evaluated; a hit on the line or on a handle counts.
-                        b = areaToFill.IsVisible(new Point(x, y)) | GetHandle(x, y) > -1;
+                        using (Region areaToFill = new Region(gp))
+                        {
+                            // Both tests are evaluated; a hit on the line or on a handle counts.
+                            b = areaToFill.IsVisible(new Point(x, y)) | GetHandle(x, y) > -1;
+                        }
                     }
                 }
             }

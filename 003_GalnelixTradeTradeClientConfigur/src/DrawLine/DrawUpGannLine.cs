@@ -31,8 +31,10 @@ namespace Galnelix.Trade.TradeClient.Configure.DrawLine
                     {
                         gp.AddLine(new Point(m1.X, m1.Y), new Point(m1.X, 0));
                         gp.Widen(p);
-                        Region areaToFill = new Region(gp);
-                        b = areaToFill.IsVisible(new Point(X, Y)) | GetHandle(X, Y) > -1;
+                        using (Region areaToFill = new Region(gp))
+                        {
+                            b = areaToFill.IsVisible(new Point(X, Y)) | GetHandle(X, Y) > -1;
+                        }
                     }
                 }
             }
@@ -74,8 +76,10 @@ namespace Galnelix.Trade.TradeClient.Configure.DrawLine
                                 gp.AddLine(new PointF(m1.X, m1.Y), endpoint);
                             }
                             gp.Widen(p);
-                            Region areaToFill = new Region(gp);
-                            b = areaToFill.IsVisible(new Point(X, Y)) | GetHandle(X, Y) > -1;
+                            using (Region areaToFill = new Region(gp))
+                            {
+                                b = areaToFill.IsVisible(new Point(X, Y)) | GetHandle(X, Y) > -1;
+                            }
                         }
                     }
                 }
@@ -87,8 +91,10 @@ namespace Galnelix.Trade.TradeClient.Configure.DrawLine
                         {
                             gp.AddLine(new Point(m1.X, m1.Y), new Point(xend, m1.Y));
                             gp.Widen(p);
-                            Region areaToFill = new Region(gp);
-                            b = areaToFill.IsVisible(new Point(X, Y)) | GetHandle(X, Y) > -1;
+                            using (Region areaToFill = new Region(gp))
+                            {
+                                b = areaToFill.IsVisible(new Point(X, Y)) | GetHandle(X, Y) > -1;
+                            }
                         }
                     }
                 }
