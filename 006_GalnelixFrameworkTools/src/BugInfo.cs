@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Reflection;
 
 namespace Galnelix.Framework.Tools
@@ -52,7 +53,7 @@ namespace Galnelix.Framework.Tools
         /// <summary>
         /// Emits every public property as Name=Value&amp;, in reflection order, including a
         /// trailing "&amp;". Null values become empty text, for example "Mac=&amp;". Values are
-        /// joined as they are, so a value containing "&amp;" or "=" changes how the string splits.
+        /// URL-encoded, so a value containing "&amp;", "=", "+" or a space arrives as it was.
         /// </summary>
         public string ToParamStr()
         {
@@ -61,7 +62,7 @@ namespace Galnelix.Framework.Tools
             PropertyInfo[] propertyInfos = this.GetType().GetProperties();
             foreach(PropertyInfo p in propertyInfos)
             {
-                backStr += p.Name + "=" + p.GetValue(this, null);
+                backStr += p.Name + "=" + WebUtility.UrlEncode((string)p.GetValue(this, null));
                 backStr += "&";
             }
             return backStr;

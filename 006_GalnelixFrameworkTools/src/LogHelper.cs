@@ -56,25 +56,28 @@ namespace Galnelix.Framework.Tools
             }
         }
         /// <summary>
-        /// Writes to err.txt whatever the IsDebug setting is, in the same line format as Log. It
-        /// takes no lock.
+        /// Writes to err.txt whatever the IsDebug setting is, in the same line format and under
+        /// the same lock as Log.
         /// </summary>
         public static void Err(string msg)
         {
             string filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "err.txt");
             try
             {
-                FileStream fs = new FileStream(filePath, FileMode.Append);
-                StreamWriter sw = new StreamWriter(fs, Encoding.Default);
+                lock (lockObj)
+                {
+                    FileStream fs = new FileStream(filePath, FileMode.Append);
+                    StreamWriter sw = new StreamWriter(fs, Encoding.Default);
 
-                StackFrame frame = new StackFrame(1);
-                MethodBase method = frame.GetMethod();
-                Type cType = method.DeclaringType;
-                string writeInfo = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "[" + cType.Name + "." + method.Name + "]>>" + msg + Environment.NewLine;
-                sw.Write(writeInfo);
+                    StackFrame frame = new StackFrame(1);
+                    MethodBase method = frame.GetMethod();
+                    Type cType = method.DeclaringType;
+                    string writeInfo = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "[" + cType.Name + "." + method.Name + "]>>" + msg + Environment.NewLine;
+                    sw.Write(writeInfo);
 
-                sw.Close();
-                fs.Close();
+                    sw.Close();
+                    fs.Close();
+                }
             }
             catch
             {

@@ -20,7 +20,7 @@ namespace Galnelix.Trade.Tests
             try
             {
                 Task<HttpListenerContext> request = listener.GetContextAsync();
-                BugHelper.Send(url, "TradeClient", "出错了 a=b", 5000);
+                BugHelper.Send(url, "TradeClient", "出错了 a=b&c+d", 5000);
                 Assert.True(request.Wait(10000));
                 HttpListenerContext context = request.Result;
                 string body = new StreamReader(context.Request.InputStream).ReadToEnd();
@@ -31,6 +31,7 @@ namespace Galnelix.Trade.Tests
                 Assert.Equal("TradeClient", form["SoftType"]);
                 Assert.Equal("TradeClient", form["Soft"]);
                 Assert.Equal(Environment.OSVersion.ToString(), form["OS"]);
+                Assert.Equal("出错了 a=b&c+d", form["Content"]);
                 foreach (var p in typeof(BugInfo).GetProperties())
                 {
                     Assert.Contains(p.Name + "=", body);
