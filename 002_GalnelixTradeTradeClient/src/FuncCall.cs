@@ -63,8 +63,13 @@ namespace Galnelix.Trade.TradeClient
                 {
                     globalSingleTon.TCPSingleton.FuncSend(queryStr, this.timestamp, new DataReceive(FuncDataReceive));
                 }
-                catch
+                catch (Exception ex)
                 {
+                    //发送失败，不会有应答
+                    if (funcError != null)
+                    {
+                        funcError(new ErrorModel_out { ErrorMsg = ex.Message, Timestamp = this.timestamp });
+                    }
                 }
             }
 
@@ -73,7 +78,7 @@ namespace Galnelix.Trade.TradeClient
 
         private void FuncDataReceive(ReceiveData data)
         {
-            if (funcResult != null)
+            if (funcResult != null || funcError != null)
             {
                 bool isError = false;
                 try
@@ -103,9 +108,13 @@ namespace Galnelix.Trade.TradeClient
                             }
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        //应答无法解析
+                        if (funcError != null)
+                        {
+                            funcError(new ErrorModel_out { ErrorMsg = ex.Message, Timestamp = timestamp });
+                        }
                     }
                 }
             }

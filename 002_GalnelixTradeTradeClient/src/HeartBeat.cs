@@ -55,7 +55,7 @@ namespace Galnelix.Trade.TradeClient
             while (this.IsBeating)
             {
                 this.globalSingleTon.TCPSingleton.HeartBeat();
-                System.Threading.Thread.Sleep(this.sleepSecond * 500);
+                System.Threading.Thread.Sleep(this.sleepSecond * 1000);
             }
         }
     }

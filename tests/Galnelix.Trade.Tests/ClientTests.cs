@@ -143,6 +143,11 @@ namespace Galnelix.Trade.Tests
             Thread.Sleep(500);
             Assert.Single(results);
             Assert.Single(errors);
+
+            global.TCPSingleton = null;
+            timestamp = call.Call("KlineLoader", new KlineRequestModel_in { Code = "XAU", Type = 6 }, out invalid);
+            Assert.Equal(2, errors.Count);
+            Assert.Equal(timestamp, errors[1].Timestamp);
         }
 
         [Fact]
