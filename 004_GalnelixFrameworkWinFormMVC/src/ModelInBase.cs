@@ -281,8 +281,8 @@ namespace Galnelix.Framework.WinFormMVC
                     }
                     catch
                     {
-                        string dispName = GetDisplayName(p.Name);
-                        errorDict[p.Name] = dispName == null ? p.Name : dispName + "数据格式错误";
+                        // Bind puts the display name or key in front, as for the other messages.
+                        errorDict[p.Name] = "数据格式错误";
                         return errorDict;
                     }
                 }
@@ -326,12 +326,12 @@ namespace Galnelix.Framework.WinFormMVC
         }
         /// <summary>
         /// The five system fields are copied onto model only when all their keys are present, and
-        /// model must then be non-null. The result is then whether Sys_CustomerId parsed as an int.
-        /// The id is set to 0 when it does not parse.
+        /// model must then be non-null. The result is then whether Sys_CustomerId parsed as an int,
+        /// and false when a key is missing. The id is set to 0 when it does not parse.
         /// </summary>
         public static bool TryParse(Dictionary<string, string> dict, ref ModelInBase model)
         {
-            bool isFormatErrored = true;
+            bool isParsed = false;
             if (dict.ContainsKey("Sys_Controller") && dict.ContainsKey("Sys_CustomerId") && dict.ContainsKey("Sys_UserName") && dict.ContainsKey("Sys_Key"))
             {
                 if (dict.ContainsKey("Sys_Timestamp"))
@@ -341,11 +341,11 @@ namespace Galnelix.Framework.WinFormMVC
                     model.Sys_Timestamp = dict["Sys_Timestamp"];
                     model.Sys_UserName = dict["Sys_UserName"];
                     int customerId = 0;
-                    isFormatErrored = int.TryParse(dict["Sys_CustomerId"], out customerId);
+                    isParsed = int.TryParse(dict["Sys_CustomerId"], out customerId);
                     model.Sys_CustomerId = customerId;
                 }
             }
-            return isFormatErrored;
+            return isParsed;
         }
     }
 }

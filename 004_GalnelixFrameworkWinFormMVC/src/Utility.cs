@@ -26,8 +26,9 @@ namespace Galnelix.Framework.WinFormMVC
                 string ele = dict[k] == null ? "" : dict[k];
                 sb.Append("\"");
                 // Backslashes are doubled before quotes are escaped, so the backslash added for a
-                // quote is not doubled again. For example, a"b\ becomes a\"b\\.
-                sb.Append( ele.Replace("\\", "\\\\").Replace("\"", "\\\""));
+                // quote is not doubled again. For example, a"b\ becomes a\"b\\. Newlines, returns
+                // and tabs are escaped too.
+                sb.Append( ele.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t"));
                 sb.Append("\"");
                 sb.Append(",");
             }

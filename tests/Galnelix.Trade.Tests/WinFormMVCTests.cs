@@ -74,7 +74,7 @@ namespace Galnelix.Trade.Tests
             Assert.Equal(0, bad.Sys_CustomerId);
 
             ModelInBase untouched = new ModelInBase();
-            Assert.True(ModelInBase.TryParse(SysFields("Sys_Timestamp", null), ref untouched));
+            Assert.False(ModelInBase.TryParse(SysFields("Sys_Timestamp", null), ref untouched));
             Assert.Null(untouched.Sys_Controller);
         }
 
