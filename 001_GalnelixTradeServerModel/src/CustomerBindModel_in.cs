@@ -12,7 +12,6 @@ namespace Galnelix.Trade.Server.Model
 
         public override bool Validate(Dictionary<string, string> paramDictionary, out Dictionary<string, string> errorMessageDictionary)
         {
-            bool _returnBool = true;
             // This must run first because it assigns the out dictionary that every later check
             // writes into, and that dictionary may already hold entries.
             base.Validate(paramDictionary, out errorMessageDictionary);
@@ -39,8 +38,7 @@ namespace Galnelix.Trade.Server.Model
             }
 
 
-            _returnBool = errorMessageDictionary.Count == 0;
-            return _returnBool;
+            return errorMessageDictionary.Count == 0;
         }
     }
 }

@@ -10,8 +10,6 @@ namespace Galnelix.Trade.Server.Model
 
         public override bool Validate(Dictionary<string, string> paramDictionary, out Dictionary<string, string> errorMessageDictionary)
         {
-            bool _returnBool = true;
-
             base.Validate(paramDictionary, out errorMessageDictionary);
 
             Validation.Require(paramDictionary, "BankType", errorMessageDictionary);
@@ -39,8 +37,7 @@ namespace Galnelix.Trade.Server.Model
                     errorMessageDictionary["Money"] = "入金金额必须大于0元";
                 }
             }
-            _returnBool = errorMessageDictionary.Count == 0;
-            return _returnBool;
+            return errorMessageDictionary.Count == 0;
         }
     }
 }

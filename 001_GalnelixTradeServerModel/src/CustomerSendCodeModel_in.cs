@@ -10,7 +10,6 @@ namespace Galnelix.Trade.Server.Model
 
         public override bool Validate(Dictionary<string, string> paramDictionary, out Dictionary<string, string> errorMessageDictionary)
         {
-            bool _returnBool = true;
             base.Validate(paramDictionary, out errorMessageDictionary);
 
             Validation.Require(paramDictionary, "PhoneNum", errorMessageDictionary);
@@ -19,8 +18,7 @@ namespace Galnelix.Trade.Server.Model
             Validation.Max(paramDictionary, "PhoneNum", 11, errorMessageDictionary);
             Validation.Min(paramDictionary, "PhoneNum", 11, errorMessageDictionary);
 
-            _returnBool = errorMessageDictionary.Count == 0;
-            return _returnBool;
+            return errorMessageDictionary.Count == 0;
         }
     }
 }

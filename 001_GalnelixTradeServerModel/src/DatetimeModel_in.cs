@@ -26,7 +26,6 @@ namespace Galnelix.Trade.Server.Model
 
         public override bool Validate(Dictionary<string, string> paramDictionary, out Dictionary<string, string> errorMessageDictionary)
         {
-            bool _returnBool = true;
             base.Validate(paramDictionary, out errorMessageDictionary);
 
             Validation.Require(paramDictionary, "startDate", errorMessageDictionary);
@@ -63,8 +62,7 @@ namespace Galnelix.Trade.Server.Model
                 }
             }
 
-            _returnBool = errorMessageDictionary.Keys.Count == 0;
-            return _returnBool;
+            return errorMessageDictionary.Keys.Count == 0;
         }
 
     }

@@ -30,7 +30,6 @@ namespace Galnelix.Trade.Server.Model
 
         public override bool Validate(Dictionary<string, string> paramDictionary, out Dictionary<string, string> errorMessageDictionary)
         {
-            bool _returnBool = true;
             // This must come first because it assigns the out dictionary that the Require calls
             // and the parse checks write into.
             base.Validate(paramDictionary, out errorMessageDictionary);
@@ -74,8 +73,7 @@ namespace Galnelix.Trade.Server.Model
                 }
             }
 
-            _returnBool = errorMessageDictionary.Keys.Count == 0;
-            return _returnBool;
+            return errorMessageDictionary.Keys.Count == 0;
         }
     }
 }

@@ -9,8 +9,6 @@ namespace Galnelix.Trade.Server.Model
 
         public override bool Validate(Dictionary<string, string> paramDictionary, out Dictionary<string, string> errorMessageDictionary)
         {
-            bool _returnBool = true;
-
             base.Validate(paramDictionary, out errorMessageDictionary);
 
             Validation.Require(paramDictionary, "Id", errorMessageDictionary);
@@ -24,9 +22,7 @@ namespace Galnelix.Trade.Server.Model
                     errorMessageDictionary["Id"] = "参数有误";
                 }
             }
-            _returnBool = errorMessageDictionary.Keys.Count == 0;
-
-            return _returnBool;
+            return errorMessageDictionary.Keys.Count == 0;
         }
     }
 }

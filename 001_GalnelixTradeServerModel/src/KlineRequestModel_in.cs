@@ -12,8 +12,6 @@ namespace Galnelix.Trade.Server.Model
 
         public override bool Validate(Dictionary<string, string> paramDictionary, out Dictionary<string, string> errorMessageDictionary)
         {
-            bool _returnBool = false;
-
             base.Validate(paramDictionary, out errorMessageDictionary);
 
             Validation.Require(paramDictionary, "StartTime", errorMessageDictionary);
@@ -36,9 +34,7 @@ namespace Galnelix.Trade.Server.Model
                 }
             }
 
-            // The false starting value is always replaced here by the count check.
-            _returnBool = errorMessageDictionary.Count == 0;
-            return _returnBool;
+            return errorMessageDictionary.Count == 0;
         }
     }
 }
