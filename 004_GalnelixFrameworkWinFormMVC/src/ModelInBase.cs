@@ -71,7 +71,6 @@ namespace Galnelix.Framework.WinFormMVC
         public virtual bool Validate(Dictionary<string, string> paramDictionary, out Dictionary<string, string> errorMessageDictionary)
         {
             Dictionary<string, string> attrErrors = AttributeValidate(paramDictionary);
-            bool result = false;
             errorMessageDictionary = new Dictionary<string, string>();
             // Require lets whitespace-only values through, unlike the trimmed check used for
             // attributes.
@@ -99,7 +98,7 @@ namespace Galnelix.Framework.WinFormMVC
                 }
             }
             // 如果不存在验证出错的情况 验证结果为 true
-            result = errorMessageDictionary.Keys.Count == 0;
+            bool result = errorMessageDictionary.Keys.Count == 0;
             // 一切结束 返回结果
             return result;
         }
@@ -111,7 +110,7 @@ namespace Galnelix.Framework.WinFormMVC
         /// <returns>默认返回null:解析失败</returns>
         public virtual ModelInBase Bind(Dictionary<string, string> paramDict,out string errMsg)
         {
-            Dictionary<string, string> parseDic = new Dictionary<string, string>();
+            Dictionary<string, string> parseDic;
             if (Validate(paramDict,out parseDic))
             {
                 errMsg = "";
@@ -155,7 +154,7 @@ namespace Galnelix.Framework.WinFormMVC
                 object[] lenAttr = p.GetCustomAttributes(typeof(LengthAttribute),true);
                 if (lenAttr.Length > 0)
                 {
-                    LengthAttribute lenAttr1 = lenAttr[0] as LengthAttribute;
+                    LengthAttribute lengthAttr = lenAttr[0] as LengthAttribute;
                     // Length treats an absent or blank value as a failure. MaxLength below skips
                     // it, and MinLength fails it.
                     if (IsFieldValid(nameValueDict, p.Name))
@@ -163,15 +162,15 @@ namespace Galnelix.Framework.WinFormMVC
                         string propvalue = nameValueDict[p.Name];
                         // The length must match exactly. With Len 6, both "12345" and "1234567"
                         // fail.
-                        if (propvalue.Length != lenAttr1.Len)
+                        if (propvalue.Length != lengthAttr.Len)
                         {
-                            errorDict[p.Name] = lenAttr1.ErrorMessage;
+                            errorDict[p.Name] = lengthAttr.ErrorMessage;
                             break;
                         }
                     }
                     else
                     {
-                        errorDict[p.Name] = lenAttr1.ErrorMessage;
+                        errorDict[p.Name] = lengthAttr.ErrorMessage;
                         break;
                     }
                 }
@@ -296,8 +295,7 @@ namespace Galnelix.Framework.WinFormMVC
         /// </summary>
         public string GetDisplayName(string propName)
         {
-            Type t = this.GetType();
-            PropertyInfo[] props = t.GetProperties();
+            PropertyInfo[] props = this.GetType().GetProperties();
             foreach (PropertyInfo p in props)
             {
                 if (p.Name == propName)
