@@ -128,7 +128,7 @@ namespace Galnelix.Framework.Communication
         /// <returns>包头结构</returns>
         public static byte[] AssembleBag(byte[] postBytes, int type, int version)
         {
-            byte[] buf = new byte[12];
+            byte[] buf = new byte[StateObject.BufferSize];
 
             //长度
             byte[] length = BitConverter.GetBytes(postBytes.Length);
@@ -333,7 +333,6 @@ namespace Galnelix.Framework.Communication
         {
             //用于计算速度
             Stopwatch sp = new Stopwatch();
-            string receivedData = String.Empty;
             //取出传递的连接和数据
             StateObject state = (StateObject)ar.AsyncState;
             Socket skt = state.workSocket;
@@ -397,7 +396,7 @@ namespace Galnelix.Framework.Communication
                         //处理数据
                         if (ReceiveData != null)
                         {
-                            decimal speed = (decimal)receiveBuffer.Length / (decimal)(sp.ElapsedMilliseconds + 1) * (decimal)0.8;
+                            decimal speed = (decimal)receiveBuffer.Length / (sp.ElapsedMilliseconds + 1) * 0.8m;
 
                             ReceiveDataObject rd = new ReceiveDataObject();
                             rd.Data = data;
@@ -524,7 +523,7 @@ namespace Galnelix.Framework.Communication
                     byte[] contentBuffer = Encoding.UTF8.GetBytes(data);
                     length = contentBuffer.Length;
                     byte[] headBuffer = BagHead.AssembleBag(contentBuffer, type, this.version);
-                    skt.Send(headBuffer, 12, SocketFlags.None);
+                    skt.Send(headBuffer, StateObject.BufferSize, SocketFlags.None);
                     sp.Start();
                     while (sended < length)
                     {
@@ -568,7 +567,7 @@ namespace Galnelix.Framework.Communication
             {
                 if (SendFinish != null)
                 {
-                    decimal speed = ((decimal)length + StateObject.BufferSize) / (decimal)(sp.ElapsedMilliseconds + 1) * (decimal)0.8;
+                    decimal speed = ((decimal)length + StateObject.BufferSize) / (sp.ElapsedMilliseconds + 1) * 0.8m;
 
                     SendFinish(skt, speed);
                 }
@@ -731,7 +730,6 @@ namespace Galnelix.Framework.Communication
         {
             //用于计算速度
             Stopwatch sp = new Stopwatch();
-            string receivedData = String.Empty;
             //取出传递的连接和数据
             StateObject state = (StateObject)ar.AsyncState;
             Socket skt = state.workSocket;
@@ -797,7 +795,7 @@ namespace Galnelix.Framework.Communication
                         //处理数据
                         if (ReceiveData != null)
                         {
-                            decimal speed = (decimal)receiveBuffer.Length / (decimal)(sp.ElapsedMilliseconds + 1) * (decimal)0.8;
+                            decimal speed = (decimal)receiveBuffer.Length / (sp.ElapsedMilliseconds + 1) * 0.8m;
 
                             ReceiveDataObject rd = new ReceiveDataObject();
                             rd.Data = data;
@@ -915,7 +913,7 @@ namespace Galnelix.Framework.Communication
                     byte[] headBuffer = BagHead.AssembleBag(contentBuffer, type, this.version);
 
                     //发送数据包
-                    int rv = skt.Send(headBuffer, 12, SocketFlags.None);
+                    skt.Send(headBuffer, StateObject.BufferSize, SocketFlags.None);
                     sp.Start();
                     while (sended < length)
                     {
@@ -959,7 +957,7 @@ namespace Galnelix.Framework.Communication
             {
                 if (SendFinish != null)
                 {
-                    decimal speed = ((decimal)length + StateObject.BufferSize) / (decimal)(sp.ElapsedMilliseconds + 1) * (decimal)0.8;
+                    decimal speed = ((decimal)length + StateObject.BufferSize) / (sp.ElapsedMilliseconds + 1) * 0.8m;
 
                     SendFinish(skt, speed);
                 }
