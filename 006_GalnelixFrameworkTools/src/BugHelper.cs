@@ -27,30 +27,20 @@ namespace Galnelix.Framework.Tools
                 // must never raise a new one in the caller.
                 try
                 {
-                    string os = GetOSName();
-                    string soft = softType;
-                    string version = GetVersion();
-                    string dotNetVersion = GetDotNetVersion();
-                    string userName = "";
-                    string content = errMsg;
-                    string hardwareInfo = "";
-                    string resolution = GetResolution();
-                    // The MAC is the first non-empty adapter address. It may be empty if no
-                    // adapter reports one.
-                    string mac = GetMac();
-
                     BugInfo bugInfo = new BugInfo
                     {
-                        Content = content,
-                        DotNet = dotNetVersion,
-                        HardwareInfo = hardwareInfo,
-                        Mac = mac,
-                        OS = os,
-                        Resolution = resolution,
-                        Soft = soft,
+                        Content = errMsg,
+                        DotNet = GetDotNetVersion(),
+                        HardwareInfo = "",
+                        // The MAC is the first non-empty adapter address. It may be empty if no
+                        // adapter reports one.
+                        Mac = GetMac(),
+                        OS = GetOSName(),
+                        Resolution = GetResolution(),
+                        Soft = softType,
                         SoftType = softType,
-                        UserName = userName,
-                        Version = version
+                        UserName = "",
+                        Version = GetVersion()
                     };
                     Http http = new Http();
                     // The body comes from BugInfo.ToParamStr. The timeout is in milliseconds and
@@ -80,28 +70,18 @@ namespace Galnelix.Framework.Tools
             {
                 try
                 {
-                    string os = GetOSName();
-                    string soft = softType;
-                    string version = GetVersion();
-                    string dotNetVersion = GetDotNetVersion();
-                    string userName = "";
-                    string content = errMsg;
-                    string hardwareInfo = "";
-                    string resolution = GetResolution();
-                    string mac = GetMac();
-
                     BugInfo bugInfo = new BugInfo
                     {
-                        Content = content,
-                        DotNet = dotNetVersion,
-                        HardwareInfo = hardwareInfo,
-                        Mac = mac,
-                        OS = os,
-                        Resolution = resolution,
-                        Soft = soft,
+                        Content = errMsg,
+                        DotNet = GetDotNetVersion(),
+                        HardwareInfo = "",
+                        Mac = GetMac(),
+                        OS = GetOSName(),
+                        Resolution = GetResolution(),
+                        Soft = softType,
                         SoftType = softType,
-                        UserName = userName,
-                        Version = version
+                        UserName = "",
+                        Version = GetVersion()
                     };
                     Http http = new Http();
                     http.Post("http://bugreport.example/Home/Receive", bugInfo.ToParamStr(), timeout, null, null);
@@ -140,25 +120,21 @@ namespace Galnelix.Framework.Tools
         }
         private static string GetResolution()
         {
-            string Resolution = "";
-            return Resolution;
+            return "";
         }
         private static string GetDotNetVersion()
         {
             // This is the CLR version, for example "4.0.30319.42000" under .NET Framework 4.5, not
             // the framework's product version.
-            string dotNetVersion = System.Environment.Version.ToString();
-            return dotNetVersion;
+            return System.Environment.Version.ToString();
         }
         private static string GetVersion()
         {
-            string ver = string.Empty;
-            return ver;
+            return string.Empty;
         }
         private static string GetOSName()
         {
-            string osName = Environment.OSVersion.ToString();
-            return osName;
+            return Environment.OSVersion.ToString();
         }
         #endregion
 

@@ -18,7 +18,7 @@ namespace Galnelix.Framework.Tools
         /// Only a value of "true" in any letter case turns debug logging on. A missing, empty or
         /// other value turns it off.
         /// </summary>
-        static bool isDebug = (string.IsNullOrEmpty(isDebugStr) || !isDebugStr.ToLower().Equals("true")) ? false : true;
+        static bool isDebug = !string.IsNullOrEmpty(isDebugStr) && isDebugStr.ToLower().Equals("true");
         /// <summary>
         /// Appends one line to log.txt in the application folder, only when IsDebug is on. Errors
         /// are swallowed.
