@@ -38,8 +38,7 @@ namespace Galnelix.Trade.TradeClient
 
         public string Call(string controller, IN model_in, out Dictionary<string, string> errorMsgDictionary)
         {
-            uint curTimp = Utilitys.ToUnixTimp(DateTime.Now);
-            this.timestamp = curTimp.ToString() + Utilitys.MakeRnd(3,10,99);
+            this.timestamp = Utilitys.ToUnixTimp(DateTime.Now).ToString() + Utilitys.MakeRnd(3,10,99);
 
             model_in.Sys_Controller = controller;
             model_in.Sys_Timestamp = timestamp;
@@ -53,8 +52,7 @@ namespace Galnelix.Trade.TradeClient
             }
             model_in.Sys_Key = signStr;
 
-            Dictionary<string, string> dic_param = new Dictionary<string, string>();
-            dic_param = SplitParam(model_in, signStr);
+            Dictionary<string, string> dic_param = SplitParam(model_in, signStr);
 
             if (model_in.Validate(dic_param, out errorMsgDictionary))
             {

@@ -96,9 +96,9 @@ namespace Galnelix.Trade.TradeClient
         private void SetColorPanelColor(int currentColorSolutionIndex)
         {
             GlobalSingleton SingletonInstance = GlobalSingleton.CreateInstance();
-            List<string> keyCodeNameList = new List<string>(SingletonInstance.ColorSolutions.Keys);
+            List<string> solutionNameList = new List<string>(SingletonInstance.ColorSolutions.Keys);
             string currentColorItemName = (string)listBoxColorItems.SelectedItem;
-            if (currentColorSolutionIndex >= keyCodeNameList.Count)
+            if (currentColorSolutionIndex >= solutionNameList.Count)
             {
                 string name = (string)comboBoxColorSolutions.SelectedItem;
                 Dictionary<string, Color> currentColors = tempColorSolutions[name];
@@ -108,7 +108,7 @@ namespace Galnelix.Trade.TradeClient
             {
                 // Assumes the combo items keep the order of ColorSolutions.Keys, as the
                 // constructor fills them from that sequence.
-                string currentColorSolutionName = new List<string>(GlobalSingleton.CreateInstance().ColorSolutions.Keys)[currentColorSolutionIndex];
+                string currentColorSolutionName = solutionNameList[currentColorSolutionIndex];
                 string colorCodeName = GetColorCodeNameByShowName(currentColorItemName);
                 Dictionary<string, Color> colorSolution = null;
                 // The fallback is per item. Items edited in this dialog come from
@@ -152,7 +152,7 @@ namespace Galnelix.Trade.TradeClient
                     }
                 }
             }
-            // The stored index follows the combo order, which is also the key order used at 312.
+            // The stored index follows the combo order, which is also the key order used below.
             singletonInstance.CurrentColorSolutionIndex = this.comboBoxColorSolutions.SelectedIndex;
             // Only the edited items and the current index are written. Colours never touched in
             // this dialog are not written to the file.
@@ -224,11 +224,9 @@ namespace Galnelix.Trade.TradeClient
 
         private string ColorToString(Color color)
         {
-            string result = string.Empty;
             // Alpha is not written. For example, Color.FromArgb(128, 255, 0, 0) is stored as
             // "255,0,0".
-            result = Convert.ToInt32(color.R)+","+Convert.ToInt32(color.G)+","+Convert.ToInt32(color.B);
-            return result;
+            return color.R + "," + color.G + "," + color.B;
         }
 
         //将当前选择的配置方案同步到配置文件
@@ -257,7 +255,7 @@ namespace Galnelix.Trade.TradeClient
 
         /// <summary>
         /// DefaultValue affects only the designer. The field starts as null, which the
-        /// IsNullOrEmpty check at 353 also covers.
+        /// IsNullOrEmpty check in SaveTempColorSolutionToConfig also covers.
         /// </summary>
         private string newAddSolutionNames;
         [
