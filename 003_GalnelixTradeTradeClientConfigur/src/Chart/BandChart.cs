@@ -62,16 +62,15 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
             {
                 decimal sma = ChartUitilty.SMA(kCollection, period, i);
                 this.MovingBuffer.Add(sma);
-                Galnelix.Trade.Server.Model.KlineModel kline = this.ParentSection.KCollection[i];
-                decimal temp=0;
+                decimal bandWidth=0;
                 // On the first candle the band width is zero, so all three lines equal the
                 // average.
                 if(i==0)
                 {
-                    temp = 0;
+                    bandWidth = 0;
                 }else
                 {
-                    temp = 0;
+                    bandWidth = 0;
                     // The window covers up to period candles ending at i and is clamped at 0 near
                     // the start.
                     int begin = i - period + 1;
@@ -80,13 +79,13 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
                     for (int j = begin; j <= i; j++)
                     {
                         // Each close is measured against the current candle's average.
-                        decimal temp2 = kCollection[j].Close - sma;
-                        temp += temp2 * temp2;
+                        decimal deviation = kCollection[j].Close - sma;
+                        bandWidth += deviation * deviation;
                     }
                     // The sum is always divided by period, even when the window is shorter. For
                     // example, period 20, squared sum 80 and deviations 2 give 2 × sqrt(80 / 20) =
                     // 4, so the bands lie 4 above and below. The square root is taken in double.
-                    temp = k * (decimal)Math.Sqrt((double)temp / period);
+                    bandWidth = k * (decimal)Math.Sqrt((double)bandWidth / period);
                   
                 }
                 
@@ -94,7 +93,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
                 Dictionary<string, decimal> keyValues = new Dictionary<string, decimal>();
                 List<DrawWordModel> drawWords = new List<DrawWordModel>();
                 // This order matches OutResultCollection: up, middle, down.
-                decimal[] values = new decimal[] { sma + temp, sma, sma - temp };
+                decimal[] values = new decimal[] { sma + bandWidth, sma, sma - bandWidth };
                 for (int j = 0; j < OutResultCollection.Count; j++)
                 {
                     DrawTypeModel typeModel = new DrawTypeModel();

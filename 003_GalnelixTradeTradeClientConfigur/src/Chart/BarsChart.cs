@@ -10,7 +10,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
         /// <summary>
         /// Moving average for each candle, kept index-aligned with KCollection.
         /// </summary>
-        List<decimal> tempBuffer = new List<decimal>();
+        List<decimal> emaBuffer = new List<decimal>();
 
         public BarsChart() {
             this.DisplayName = "牛市力量";
@@ -39,7 +39,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
             this.ComputeResult.RemoveRange(num, this.ComputeResult.Count - num);
             this.DrawTypeCollection.RemoveRange(num, this.DrawTypeCollection.Count - num);
             this.DrawWordCollection.RemoveRange(num, this.DrawWordCollection.Count - num);
-            this.tempBuffer.RemoveRange(num, this.tempBuffer.Count - num);
+            this.emaBuffer.RemoveRange(num, this.emaBuffer.Count - num);
             List<Galnelix.Trade.Server.Model.KlineModel> kCollection = this.ParentSection.KCollection;
 
 
@@ -50,10 +50,10 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
             {
                 Galnelix.Trade.Server.Model.KlineModel kline = this.ParentSection.KCollection[i];
                 decimal ema = ChartUitilty.EMA(kCollection, period, i);
-                this.tempBuffer.Add(ema);
-                // tempBuffer[i] is the value just added, which holds only because the buffer was
+                this.emaBuffer.Add(ema);
+                // emaBuffer[i] is the value just added, which holds only because the buffer was
                 // truncated to num first. For example, High 105 against an average of 100 gives 5.
-                decimal value = kline.High - tempBuffer[i];
+                decimal value = kline.High - emaBuffer[i];
                
                 List < DrawTypeModel > drawTypeCollection=  new List<DrawTypeModel>();
                

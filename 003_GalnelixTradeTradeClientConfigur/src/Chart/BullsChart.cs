@@ -10,7 +10,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
         /// <summary>
         /// Moving average for each candle, kept index-aligned with KCollection.
         /// </summary>
-        List<decimal> tempBuffer = new List<decimal>();
+        List<decimal> emaBuffer = new List<decimal>();
 
         public BullsChart() {
             this.DisplayName = "熊市力量";
@@ -38,7 +38,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
             this.ComputeResult.RemoveRange(num, this.ComputeResult.Count - num);
             this.DrawTypeCollection.RemoveRange(num, this.DrawTypeCollection.Count - num);
             this.DrawWordCollection.RemoveRange(num, this.DrawWordCollection.Count - num);
-            this.tempBuffer.RemoveRange(num, this.tempBuffer.Count - num);
+            this.emaBuffer.RemoveRange(num, this.emaBuffer.Count - num);
             List<Galnelix.Trade.Server.Model.KlineModel> kCollection = this.ParentSection.KCollection;
 
 
@@ -49,12 +49,12 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
             {
 
                 decimal ema = ChartUitilty.EMA(kCollection, period, i);
-                this.tempBuffer.Add(ema);
+                this.emaBuffer.Add(ema);
                 Galnelix.Trade.Server.Model.KlineModel kline = this.ParentSection.KCollection[i];
 
-                // tempBuffer[i] is the value just added, which holds only because the buffer was
+                // emaBuffer[i] is the value just added, which holds only because the buffer was
                 // truncated to num first. For example, Low 98 against an average of 100 gives -2.
-                decimal value = kline.Low - tempBuffer[i];
+                decimal value = kline.Low - emaBuffer[i];
 
                 List < DrawTypeModel > drawTypeCollection=  new List<DrawTypeModel>();
                

@@ -40,8 +40,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
             this.DrawWordCollection.RemoveRange(num, this.DrawWordCollection.Count - num);
             int period = (int)this.ParameterCollection[0].Value;
             List<Galnelix.Trade.Server.Model.KlineModel> kCollection = this.ParentSection.KCollection;
-            // 0.015 and 1 / period are combined so that temp2 becomes 0.015 times the mean
-            // absolute deviation. A period of 0 throws DivideByZeroException here.
+            // 0.015 and 1 / period are combined so that meanDeviation becomes 0.015 times the
+            // mean absolute deviation. A period of 0 throws DivideByZeroException here.
             decimal k = 0.015m / period;
             for (int i = num; i < kCollection.Count; i++)
             {
@@ -51,26 +51,26 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
                 // start.
                 int begin = i - period + 1;
                 begin = begin < 0 ? 0 : begin;
-                decimal temp1 = 0;
+                decimal deviationSum = 0;
                 for (int j = begin; j <= i; j++)
                 {
                     // The typical price of every candle in the window is compared with the current
                     // candle's average.
-                    decimal tempValue=(kCollection[j].High + kCollection[j].Low + kCollection[j].Close) / 3;
-                    temp1 += Math.Abs(tempValue - sma);
+                    decimal candlePrice=(kCollection[j].High + kCollection[j].Low + kCollection[j].Close) / 3;
+                    deviationSum += Math.Abs(candlePrice - sma);
 
                 }
 
-                decimal temp2=temp1*k;
-                decimal temp3 = (kline.High + kline.Low + kline.Close) / 3;
-                decimal temp4 = temp3 - sma;
+                decimal meanDeviation=deviationSum*k;
+                decimal typicalPrice = (kline.High + kline.Low + kline.Close) / 3;
+                decimal distance = typicalPrice - sma;
                 decimal value = 0;
                 // A window with zero deviation reports 0 instead of dividing. For example, period
-                // 14 and deviation sum 28 give temp2 = 0.03, so a typical price 0.3 above the
-                // average gives 10.
-                if (temp2 != 0)
+                // 14 and deviation sum 28 give meanDeviation = 0.03, so a typical price 0.3 above
+                // the average gives 10.
+                if (meanDeviation != 0)
                 {
-                    value = temp4 / temp2;
+                    value = distance / meanDeviation;
                 }
 
                 List < DrawTypeModel > drawTypeCollection=  new List<DrawTypeModel>();

@@ -28,7 +28,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 }
                 else
                 {
-                    items.Add(((((array1[i] - array2[i]) * 2M) + ((decimal)(period - 1) * items[i - 1])) / ((decimal)(period + 1))));
+                    items.Add(((((array1[i] - array2[i]) * 2M) + ((period - 1) * items[i - 1])) / (period + 1)));
                 }
             }
             return items;
@@ -49,7 +49,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 }
                 else
                 {
-                    items.Add(((array[i] * 2M) + ((decimal)(period - 1) * items[i - 1])) / ((decimal)(period + 1)));
+                    items.Add(((array[i] * 2M) + ((period - 1) * items[i - 1])) / (period + 1));
                 }
             }
             return items;
@@ -69,7 +69,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 }
                 else
                 {
-                    items.Add(((kCollection[i].Close * 2M) + ((decimal)(period - 1) * items[i - 1])) / ((decimal)(period + 1)));
+                    items.Add(((kCollection[i].Close * 2M) + ((period - 1) * items[i - 1])) / (period + 1));
                 }
             }
             return items;
@@ -81,40 +81,36 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
         /// </summary>
         public static decimal EMA(List<KlineModel> kCollection, int period, int index)
         {
-            decimal num6;
             if (index == 0)
             {
-                num6 = kCollection[0].Close;
+                return kCollection[0].Close;
             }
             else
             {
-                decimal num = kCollection[0].Close;
+                decimal ema = kCollection[0].Close;
                 for (int i = 1; i <= index; i++)
                 {
-                    num = ((kCollection[i].Close * 2M) + ((decimal)(period - 1) * num)) / ((decimal)(period + 1));
+                    ema = ((kCollection[i].Close * 2M) + ((period - 1) * ema)) / (period + 1);
                 }
-                num6 = num;
+                return ema;
             }
-            return num6;
         }
 
         public static decimal EMA(List<decimal> array, int period, int index)
         {
-            decimal num6;
             if (index == 0)
             {
-                num6 = array[0];
+                return array[0];
             }
             else
             {
-                decimal num = array[0];
+                decimal ema = array[0];
                 for (int i = 1; i <= index; i++)
                 {
-                    num = ((array[i] * 2M) + ((decimal)(period - 1) * num)) / ((decimal)(period + 1));
+                    ema = ((array[i] * 2M) + ((period - 1) * ema)) / (period + 1);
                 }
-                num6 = num;
+                return ema;
             }
-            return num6;
         }
 
         public static List<decimal> SMA(List<KlineModel> kcollection, int period)
@@ -130,12 +126,12 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 {
                     // Until i reaches period, each value is the running mean of all values so far.
                     // At i = 2 that is (v0+v1+v2)/3.
-                    items.Add(((items[i - 1] * i) + kcollection[i].Close) / ((decimal)(i + 1)));
+                    items.Add(((items[i - 1] * i) + kcollection[i].Close) / (i + 1));
                 }
                 else
                 {
                     // The window slides: the close leaving it is taken out, the new one added.
-                    items.Add((((items[i - 1] * period) - kcollection[i - period].Close) + kcollection[i].Close) / ((decimal)period));
+                    items.Add((((items[i - 1] * period) - kcollection[i - period].Close) + kcollection[i].Close) / period);
                 }
             }
             return items;
@@ -153,11 +149,11 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 else if (i < period)
                 {
                     // Until i reaches period, each value is the running mean of all values so far.
-                    items.Add(((items[i - 1] * i) + list[i]) / ((decimal)(i + 1)));
+                    items.Add(((items[i - 1] * i) + list[i]) / (i + 1));
                 }
                 else
                 {
-                    items.Add((((items[i - 1] * period) - list[i - period]) + list[i]) / ((decimal)period));
+                    items.Add((((items[i - 1] * period) - list[i - period]) + list[i]) / period);
                 }
             }
             return items;
@@ -170,29 +166,27 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
         /// </summary>
         public static decimal SMA(List<decimal> list, int period, int index)
         {
-            decimal num2 = 0M;
-            int num3 = index - period + 1;
+            int start = index - period + 1;
 
-            if (num3 < 0)
+            if (start < 0)
             {
-                num3 = 0;
+                start = 0;
             }
-            decimal num4 = 0M;
-            for (int i = num3; i <= index; i++)
+            decimal sum = 0M;
+            for (int i = start; i <= index; i++)
             {
-                num4 += list[i];
+                sum += list[i];
             }
-            int num5 = 1;
+            int count;
             if (index < (period - 1))
             {
-                num5 = index + 1;
+                count = index + 1;
             }
             else
             {
-                num5 = period;
+                count = period;
             }
-            num2 = num4 / ((decimal)num5);
-            return num2;
+            return sum / count;
         }
 
         /// <summary>
@@ -200,28 +194,26 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
         /// </summary>
         public static decimal SMA(List<KlineModel> kcollection, int period, int index)
         {
-            decimal num = 0M;
-            int index2 = index - period + 1;
-            if (index2 < 0)
+            int start = index - period + 1;
+            if (start < 0)
             {
-                index2 = 0;
+                start = 0;
             }
-            decimal num3 = 0M;
-            for (int i = index2; i <= index; i++)
+            decimal sum = 0M;
+            for (int i = start; i <= index; i++)
             {
-                num3 += kcollection[i].Close;
+                sum += kcollection[i].Close;
             }
-            int num4 = 1;
+            int count;
             if (index < (period - 1))
             {
-                num4 = index + 1;
+                count = index + 1;
             }
             else
             {
-                num4 = period;
+                count = period;
             }
-            num = num3 / ((decimal)num4);
-            return num;
+            return sum / count;
         }
 
         /// <summary>
@@ -229,28 +221,26 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
         /// </summary>
         public static decimal SMA_MEDIAN(List<KlineModel> kcollection, int period, int index)
         {
-            decimal num = 0M;
-            int index2 = index - period + 1;
-            if (index2 < 0)
+            int start = index - period + 1;
+            if (start < 0)
             {
-                index2 = 0;
+                start = 0;
             }
-            decimal num3 = 0M;
-            for (int i = index2; i <= index; i++)
+            decimal sum = 0M;
+            for (int i = start; i <= index; i++)
             {
-                num3 += (kcollection[i].High + kcollection[i].Low) / 2M;
+                sum += (kcollection[i].High + kcollection[i].Low) / 2M;
             }
-            int num4 = 1;
+            int count;
             if (index < (period - 1))
             {
-                num4 = index + 1;
+                count = index + 1;
             }
             else
             {
-                num4 = period;
+                count = period;
             }
-            num = num3 / ((decimal)num4);
-            return num;
+            return sum / count;
         }
 
         /// <summary>
@@ -269,32 +259,29 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
 
         public static decimal SMMA(List<decimal> list, int period, int index)
         {
-            decimal num = 0M;
-            decimal num2 = 0M;
-            int num3 = index - period + 1;
-            if (num3 < 0)
+            int start = index - period + 1;
+            if (start < 0)
             {
-                num3 = 0;
+                start = 0;
             }
-            decimal num4 = 0M;
-            for (int i = num3; i <= index; i++)
+            decimal sum = 0M;
+            for (int i = start; i <= index; i++)
             {
-                num4 += list[i];
+                sum += list[i];
             }
-            int num5 = 1;
+            int count;
             if (index < (period - 1))
             {
-                num5 = index + 1;
+                count = index + 1;
             }
             else
             {
-                num5 = period;
+                count = period;
             }
-            num2 = num4 / ((decimal)num5);
+            decimal mean = sum / count;
             // Worked from the window sum. For values 2, 4, 6 with period 3 and index 2: sum 12,
             // mean 4, result (12 - 4 + 6)/3 = 14/3.
-            num = ((num4 - num2) + list[index]) / ((decimal)num5);
-            return num;
+            return ((sum - mean) + list[index]) / count;
         }
     }
 
@@ -343,7 +330,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             int j;
             // The cast to int truncates any fraction in the parameter value.
             int period = (int)ParameterCollection[0].Value;
-            int num4 = (int)ParameterCollection[1].Value;
+            int rocPeriod = (int)ParameterCollection[1].Value;
 
             //计算平滑数列HL
             for (j = num; j < KCollection.Count; j++)
@@ -356,40 +343,39 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             //平滑之后再计算ROC
             for (j = num; j < KCollection.Count; j++)
             {
-                KlineModel latestModel = KCollection[j];
-                // Clamped at 0, so for the first num4 - 1 bars the reference is bar 0, and bar 0
-                // itself yields 0 whenever its range is not zero.
-                int num6 = j - num4 + 1;
-                if (num6 < 0)
+                // Clamped at 0, so for the first rocPeriod - 1 bars the reference is bar 0, and
+                // bar 0 itself yields 0 whenever its range is not zero.
+                int referenceIndex = j - rocPeriod + 1;
+                if (referenceIndex < 0)
                 {
-                    num6 = 0;
+                    referenceIndex = 0;
                 }
                 // Each call restarts the recursion from HL[0], so one bar costs O(j) and a full
                 // recompute costs O(n²).
-                decimal eMAClose = ChartUitilty.EMA(HL, period, j);
-                decimal num7 = ChartUitilty.EMA(HL, period, num6);
-                // Divides by the smoothed range num4 - 1 bars back, so with a ROC period of 10,
-                // bar 25 is compared with bar 16. If that smoothed range is zero, for example when
-                // every bar so far has High equal to Low, the result is 0.
-                decimal result = num7 == 0M ? 0M : ((eMAClose - num7) / num7) * 100M;
-                List<DrawTypeModel> list2 = new List<DrawTypeModel>();
-                Dictionary<string, decimal> item = new Dictionary<string, decimal>();
-                List<DrawWordModel> list3 = new List<DrawWordModel>();
-                DrawTypeModel model2 = new DrawTypeModel();
-                model2.DrawColor = this.OutResultCollection[0].Color;
-                model2.Name = "BrokenLine";
-                model2.KeyCollection = new List<string>();
+                decimal smoothedRange = ChartUitilty.EMA(HL, period, j);
+                decimal referenceRange = ChartUitilty.EMA(HL, period, referenceIndex);
+                // Divides by the smoothed range rocPeriod - 1 bars back, so with a ROC period of
+                // 10, bar 25 is compared with bar 16. If that smoothed range is zero, for example
+                // when every bar so far has High equal to Low, the result is 0.
+                decimal result = referenceRange == 0M ? 0M : ((smoothedRange - referenceRange) / referenceRange) * 100M;
+                List<DrawTypeModel> drawTypes = new List<DrawTypeModel>();
+                Dictionary<string, decimal> keyValues = new Dictionary<string, decimal>();
+                List<DrawWordModel> drawWords = new List<DrawWordModel>();
+                DrawTypeModel typeModel = new DrawTypeModel();
+                typeModel.DrawColor = this.OutResultCollection[0].Color;
+                typeModel.Name = "BrokenLine";
+                typeModel.KeyCollection = new List<string>();
                 // The draw instruction and the result dictionary both use
                 // OutResultCollection[0].Name as their key, so the two stay matched.
-                model2.KeyCollection.Add(this.OutResultCollection[0].Name);
-                list2.Add(model2);
-                item[this.OutResultCollection[0].Name] = result;
-                list3.Add(new DrawWordModel { DrawColor = this.OutResultCollection[0].Color, Name = this.OutResultCollection[0].Name, Value = result });
+                typeModel.KeyCollection.Add(this.OutResultCollection[0].Name);
+                drawTypes.Add(typeModel);
+                keyValues[this.OutResultCollection[0].Name] = result;
+                drawWords.Add(new DrawWordModel { DrawColor = this.OutResultCollection[0].Color, Name = this.OutResultCollection[0].Name, Value = result });
                 // The three lists are appended together once per bar, which keeps them
                 // index-aligned.
-                this.DrawTypeCollection.Add(list2);
-                this.ComputeResult.Add(item);
-                this.DrawWordCollection.Add(list3);
+                this.DrawTypeCollection.Add(drawTypes);
+                this.ComputeResult.Add(keyValues);
+                this.DrawWordCollection.Add(drawWords);
             }
         }
     }
@@ -440,19 +426,19 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 if (j > 0)
                 {
                     // Only rises in High count; a fall is clipped to 0.
-                    decimal num4 = model.High - KCollection[j - 1].High;
-                    if (num4 < 0M)
+                    decimal move = model.High - KCollection[j - 1].High;
+                    if (move < 0M)
                     {
-                        num4 = 0M;
+                        move = 0M;
                     }
-                    extMaxBuffer.Add(num4);
+                    extMaxBuffer.Add(move);
                     // Only drops in Low count; a rise is clipped to 0.
-                    num4 = KCollection[j - 1].Low - model.Low;
-                    if (num4 < 0M)
+                    move = KCollection[j - 1].Low - model.Low;
+                    if (move < 0M)
                     {
-                        num4 = 0M;
+                        move = 0M;
                     }
-                    extMinBuffer.Add(num4);
+                    extMinBuffer.Add(move);
                 }
                 else
                 {
@@ -463,35 +449,34 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
 
             for (j = num; j < KCollection.Count; j++)
             {
-                decimal result = ChartUitilty.SMA(extMaxBuffer, period, j);
-                decimal num6 = ChartUitilty.SMA(extMinBuffer, period, j);
-                KlineModel model2 = KCollection[j];
-                decimal num7 = result + num6;
+                decimal upAverage = ChartUitilty.SMA(extMaxBuffer, period, j);
+                decimal downAverage = ChartUitilty.SMA(extMinBuffer, period, j);
+                decimal dem = upAverage + downAverage;
                 // The share of averaged up-moves in total movement lies between 0 and 1; averages
                 // of 3 and 1 give 0.75. A window with no movement yields 0 instead of dividing by
                 // zero.
-                if (num7 != 0M)
+                if (dem != 0M)
                 {
-                    num7 = result / num7;
+                    dem = upAverage / dem;
                 }
                 else
                 {
-                    num7 = 0M;
+                    dem = 0M;
                 }
-                List<DrawTypeModel> list2 = new List<DrawTypeModel>();
-                Dictionary<string, decimal> item = new Dictionary<string, decimal>();
-                List<DrawWordModel> list3 = new List<DrawWordModel>();
-                DrawTypeModel model3 = new DrawTypeModel();
-                model3.DrawColor = this.OutResultCollection[0].Color;
-                model3.Name = "BrokenLine";
-                model3.KeyCollection = new List<string>();
-                model3.KeyCollection.Add(this.OutResultCollection[0].Name);
-                list2.Add(model3);
-                item[this.OutResultCollection[0].Name] = num7;
-                list3.Add(new DrawWordModel { DrawColor = this.OutResultCollection[0].Color, Name = this.OutResultCollection[0].Name, Value = num7 });
-                this.DrawTypeCollection.Add(list2);
-                this.ComputeResult.Add(item);
-                this.DrawWordCollection.Add(list3);
+                List<DrawTypeModel> drawTypes = new List<DrawTypeModel>();
+                Dictionary<string, decimal> keyValues = new Dictionary<string, decimal>();
+                List<DrawWordModel> drawWords = new List<DrawWordModel>();
+                DrawTypeModel typeModel = new DrawTypeModel();
+                typeModel.DrawColor = this.OutResultCollection[0].Color;
+                typeModel.Name = "BrokenLine";
+                typeModel.KeyCollection = new List<string>();
+                typeModel.KeyCollection.Add(this.OutResultCollection[0].Name);
+                drawTypes.Add(typeModel);
+                keyValues[this.OutResultCollection[0].Name] = dem;
+                drawWords.Add(new DrawWordModel { DrawColor = this.OutResultCollection[0].Color, Name = this.OutResultCollection[0].Name, Value = dem });
+                this.DrawTypeCollection.Add(drawTypes);
+                this.ComputeResult.Add(keyValues);
+                this.DrawWordCollection.Add(drawWords);
             }
         }
     }
@@ -532,20 +517,20 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 // Close minus the mean of closes over the last period bars, including this one.
                 // The window shrinks near the start, so bar 0 always yields 0.
                 decimal result = latestModel.Close - ChartUitilty.SMA(KCollection, period, i);
-                List<DrawTypeModel> list2 = new List<DrawTypeModel>();
-                Dictionary<string, decimal> item = new Dictionary<string, decimal>();
-                List<DrawWordModel> list3 = new List<DrawWordModel>();
-                DrawTypeModel model3 = new DrawTypeModel();
-                model3.DrawColor = this.OutResultCollection[0].Color;
-                model3.Name = "BrokenLine";
-                model3.KeyCollection = new List<string>();
-                model3.KeyCollection.Add(this.OutResultCollection[0].Name);
-                list2.Add(model3);
-                item[this.OutResultCollection[0].Name] = result;
-                list3.Add(new DrawWordModel { DrawColor = this.OutResultCollection[0].Color, Name = this.OutResultCollection[0].Name, Value = result });
-                this.DrawTypeCollection.Add(list2);
-                this.ComputeResult.Add(item);
-                this.DrawWordCollection.Add(list3);
+                List<DrawTypeModel> drawTypes = new List<DrawTypeModel>();
+                Dictionary<string, decimal> keyValues = new Dictionary<string, decimal>();
+                List<DrawWordModel> drawWords = new List<DrawWordModel>();
+                DrawTypeModel typeModel = new DrawTypeModel();
+                typeModel.DrawColor = this.OutResultCollection[0].Color;
+                typeModel.Name = "BrokenLine";
+                typeModel.KeyCollection = new List<string>();
+                typeModel.KeyCollection.Add(this.OutResultCollection[0].Name);
+                drawTypes.Add(typeModel);
+                keyValues[this.OutResultCollection[0].Name] = result;
+                drawWords.Add(new DrawWordModel { DrawColor = this.OutResultCollection[0].Color, Name = this.OutResultCollection[0].Name, Value = result });
+                this.DrawTypeCollection.Add(drawTypes);
+                this.ComputeResult.Add(keyValues);
+                this.DrawWordCollection.Add(drawWords);
             }
         }
     }

@@ -50,21 +50,20 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             this.DrawTypeCollection.RemoveRange(num, this.DrawTypeCollection.Count - num);
             this.DrawWordCollection.RemoveRange(num, this.DrawWordCollection.Count - num);
 
-            int smaVal = (int)ParameterCollection[0].Value;
-            decimal banld = ParameterCollection[1].Value;
+            int period = (int)ParameterCollection[0].Value;
+            decimal deviation = ParameterCollection[1].Value;
             List<KlineModel> kCollection = this.ParentSection.KCollection;
             for (int i = num; i < kCollection.Count; i++)
             {
-                decimal dd = ChartUitilty.SMA(kCollection, smaVal, i);
-                KlineModel m = this.ParentSection.KCollection[i];
+                decimal sma = ChartUitilty.SMA(kCollection, period, i);
                 // The deviation is a percentage of the SMA. With SMA 200 and 0.1, up is 200.2 and
                 // down is 199.8.
-                decimal upld = (1 + banld / 100) * dd;
-                decimal lowd = (1 - banld / 100) * dd;
+                decimal up = (1 + deviation / 100) * sma;
+                decimal down = (1 - deviation / 100) * sma;
                 List<DrawTypeModel> drawType = new List<DrawTypeModel>();
                 Dictionary<string, decimal> dic = new Dictionary<string, decimal>();
                 List<DrawWordModel> wordsList = new List<DrawWordModel>();
-                decimal[] values = new decimal[] { upld, lowd };
+                decimal[] values = new decimal[] { up, down };
                 for (int j = 0; j < this.OutResultCollection.Count; j++)
                 {
                     DrawTypeModel type = new DrawTypeModel();

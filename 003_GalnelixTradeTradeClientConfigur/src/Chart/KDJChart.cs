@@ -94,7 +94,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 kCollection.Add(kv);
                 dCollection.Add(dv);
                 jCollection.Add(jv);
-                decimal[] d1 = new decimal[] { kv, dv, jv };
+                decimal[] values = new decimal[] { kv, dv, jv };
 
                 List<DrawTypeModel> drawType = new List<DrawTypeModel>();
                 Dictionary<string, decimal> dic = new Dictionary<string, decimal>();
@@ -108,12 +108,12 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                     type.KeyCollection = new List<string>();
                     type.KeyCollection.Add(this.OutResultCollection[j].Name);
                     drawType.Add(type);
-                    dic[this.OutResultCollection[j].Name] = d1[j];
+                    dic[this.OutResultCollection[j].Name] = values[j];
                     wordsList.Add(new DrawWordModel
                     {
                         DrawColor = this.OutResultCollection[j].Color,
                         Name = this.OutResultCollection[j].Name,
-                        Value = d1[j]
+                        Value = values[j]
                     });
                 }
                 this.DrawTypeCollection.Add(drawType);

@@ -57,12 +57,12 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 decimal val = shortEma - longEma;
                 // Append before the EMA call, because that call reads this list up to index i.
                 MACDList.Add(val);
-                decimal ddd = ChartUitilty.EMA(MACDList, m, i);
-                decimal[] d1 = new decimal[] { ddd, val };
+                decimal signal = ChartUitilty.EMA(MACDList, m, i);
+                decimal[] values = new decimal[] { signal, val };
 
                 // Drawing types follow the output order: the signal is drawn as a line and MACD as
                 // bars.
-                string[] str = new string[] { "BrokenLine", "DrawStrick" };
+                string[] drawNames = new string[] { "BrokenLine", "DrawStrick" };
                 List<DrawTypeModel> drawType = new List<DrawTypeModel>();
                 Dictionary<string, decimal> dic = new Dictionary<string, decimal>();
                 List<DrawWordModel> wordsList = new List<DrawWordModel>();
@@ -70,7 +70,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 for (int j = 0; j < this.OutResultCollection.Count; j++)
                 {
                     DrawTypeModel type = new DrawTypeModel();
-                    type.Name = str[j];
+                    type.Name = drawNames[j];
                     type.KeyCollection = new List<string>();
                     if (j == 0)
                     {
@@ -83,7 +83,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                     {
                         type.KeyCollection.Add("MACD");
                         // Zero counts as non-positive and gets the cyan colour.
-                        if (d1[j] > 0)
+                        if (values[j] > 0)
                         {
                             type.DrawColor = Color.Red;
                         }
@@ -93,13 +93,13 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                         }
                     }
                     drawType.Add(type);
-                    dic[this.OutResultCollection[j].Name] = d1[j];
+                    dic[this.OutResultCollection[j].Name] = values[j];
                     // Legend text uses the fixed output colour, not the red or cyan bar colour.
                     wordsList.Add(new DrawWordModel
                     {
                         DrawColor = this.OutResultCollection[j].Color,
                         Name = this.OutResultCollection[j].Name,
-                        Value = d1[j]
+                        Value = values[j]
                     });
 
                 }

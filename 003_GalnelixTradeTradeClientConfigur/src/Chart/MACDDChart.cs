@@ -26,47 +26,47 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
         {
             // The parameter order is LONG, SHORT, M. Compute reads them by index, so reordering
             // them here changes which period is used where.
-            InputParameter i11 = new InputParameter();
-            i11.Default = 26;
-            i11.Min = 20;
-            i11.Max = 100;
-            i11.Value = 26;
-            i11.Name = "LONG";
+            InputParameter longParameter = new InputParameter();
+            longParameter.Default = 26;
+            longParameter.Min = 20;
+            longParameter.Max = 100;
+            longParameter.Value = 26;
+            longParameter.Name = "LONG";
 
-            InputParameter i12 = new InputParameter();
-            i12.Default = 12;
-            i12.Value = 12;
-            i12.Min = 5;
-            i12.Max = 40;
-            i12.Name = "SHORT";
+            InputParameter shortParameter = new InputParameter();
+            shortParameter.Default = 12;
+            shortParameter.Value = 12;
+            shortParameter.Min = 5;
+            shortParameter.Max = 40;
+            shortParameter.Name = "SHORT";
 
-            InputParameter i13 = new InputParameter();
-            i13.Default = 9;
-            i13.Min = 2;
-            i13.Max = 60;
-            i13.Value = 9;
-            i13.Name = "M";
+            InputParameter mParameter = new InputParameter();
+            mParameter.Default = 9;
+            mParameter.Min = 2;
+            mParameter.Max = 60;
+            mParameter.Value = 9;
+            mParameter.Name = "M";
 
-            this.ParameterCollection.Add(i11);
-            this.ParameterCollection.Add(i12);
-            this.ParameterCollection.Add(i13);
+            this.ParameterCollection.Add(longParameter);
+            this.ParameterCollection.Add(shortParameter);
+            this.ParameterCollection.Add(mParameter);
 
-            OutResult out1 = new OutResult();
-            out1.Color = Color.White;
-            out1.DisplayName = "DIFF";
-            out1.Name = "DIFF";
-            OutResult out2 = new OutResult();
-            out2.Color = Color.Yellow;
-            out2.DisplayName = "DEA";
-            out2.Name = "DEA";
-            OutResult out3 = new OutResult();
-            out3.Color = COLOR_YIN;
-            out3.DisplayName = "MACD";
-            out3.Name = "MACD";
+            OutResult diffResult = new OutResult();
+            diffResult.Color = Color.White;
+            diffResult.DisplayName = "DIFF";
+            diffResult.Name = "DIFF";
+            OutResult deaResult = new OutResult();
+            deaResult.Color = Color.Yellow;
+            deaResult.DisplayName = "DEA";
+            deaResult.Name = "DEA";
+            OutResult macdResult = new OutResult();
+            macdResult.Color = COLOR_YIN;
+            macdResult.DisplayName = "MACD";
+            macdResult.Name = "MACD";
 
-            this.OutResultCollection.Add(out1);
-            this.OutResultCollection.Add(out2);
-            this.OutResultCollection.Add(out3);
+            this.OutResultCollection.Add(diffResult);
+            this.OutResultCollection.Add(deaResult);
+            this.OutResultCollection.Add(macdResult);
         }
 
         /// <summary>
@@ -92,13 +92,13 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             // are appended, so earlier rows keep their cached values.
             List<decimal> shortEma = ChartUitilty.EMA(kCollection, shortDay);
             List<decimal> longEma = ChartUitilty.EMA(kCollection, longDay);
-            List<decimal> imdiff = ChartUitilty.EMA_SUB(shortEma, longEma, m);
+            List<decimal> deaList = ChartUitilty.EMA_SUB(shortEma, longEma, m);
             for (int i = num; i < kCollection.Count; i++)
             {
                 decimal difValue = shortEma[i] - longEma[i];
-                decimal demValue = imdiff[i];
+                decimal deaValue = deaList[i];
                 // The histogram is twice DIFF minus DEA. DIFF 0.5 and DEA 0.3 give 0.4.
-                decimal macdValue = 2M * (difValue - demValue);
+                decimal macdValue = 2M * (difValue - deaValue);
 
                 List<DrawTypeModel> drawType = new List<DrawTypeModel>();
                 Dictionary<string, decimal> dic = new Dictionary<string, decimal>();
@@ -114,13 +114,13 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 type1.KeyCollection.Add(this.OutResultCollection[1].Name);
                 type1.Name = "BrokenLine";
                 // Only strictly negative values take COLOR_YIN. Zero stays red.
-                Color pcolor = Color.Red;
+                Color macdColor = Color.Red;
                 if (macdValue < 0)
                 {
-                    pcolor = this.COLOR_YIN;
+                    macdColor = this.COLOR_YIN;
                 }
                 DrawTypeModel type2 = new DrawTypeModel();
-                type2.DrawColor = pcolor;
+                type2.DrawColor = macdColor;
                 type2.KeyCollection = new List<string>();
                 type2.KeyCollection.Add(this.OutResultCollection[2].Name);
                 type2.Name = "DrawStrick";
@@ -129,26 +129,26 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 drawType.Add(type2);
                 // Add throws on a duplicate key, so the three output names must stay distinct.
                 dic.Add(this.OutResultCollection[0].Name, difValue);
-                dic.Add(this.OutResultCollection[1].Name, demValue);
+                dic.Add(this.OutResultCollection[1].Name, deaValue);
                 dic.Add(this.OutResultCollection[2].Name, macdValue);
-                DrawWordModel dd2 = new DrawWordModel();
-                dd2.DrawColor = this.OutResultCollection[0].Color;
-                dd2.Name = "DIFF";
-                dd2.Value = difValue;
+                DrawWordModel diffWord = new DrawWordModel();
+                diffWord.DrawColor = this.OutResultCollection[0].Color;
+                diffWord.Name = "DIFF";
+                diffWord.Value = difValue;
 
-                DrawWordModel dd3 = new DrawWordModel();
-                dd3.DrawColor = this.OutResultCollection[1].Color;
-                dd3.Name = "DEA";
-                dd3.Value = demValue;
+                DrawWordModel deaWord = new DrawWordModel();
+                deaWord.DrawColor = this.OutResultCollection[1].Color;
+                deaWord.Name = "DEA";
+                deaWord.Value = deaValue;
 
                 // The MACD legend entry uses the per-bar red or cyan colour, unlike DIFF and DEA.
-                DrawWordModel dd1 = new DrawWordModel();
-                dd1.DrawColor = pcolor;
-                dd1.Name = "MACD";
-                dd1.Value = macdValue;
-                wordsList.Add(dd2);
-                wordsList.Add(dd3);
-                wordsList.Add(dd1);
+                DrawWordModel macdWord = new DrawWordModel();
+                macdWord.DrawColor = macdColor;
+                macdWord.Name = "MACD";
+                macdWord.Value = macdValue;
+                wordsList.Add(diffWord);
+                wordsList.Add(deaWord);
+                wordsList.Add(macdWord);
                 this.DrawTypeCollection.Add(drawType);
                 this.ComputeResult.Add(dic);
                 this.DrawWordCollection.Add(wordsList);

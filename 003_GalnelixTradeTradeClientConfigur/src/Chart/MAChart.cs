@@ -84,8 +84,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                     {
                         int days = (int)this.ParameterCollection[i].Value;
                         decimal lastVal = 0;
-                        decimal seven = 0;
-                        decimal eight = 0;
+                        decimal leavingClose = 0;
+                        decimal average = 0;
                         if (index > 0)
                         {
                             // The previous bar's value is read by Name, so that row must have been
@@ -95,25 +95,25 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                         }
                         if (index >= days)
                         {
-                            seven = this.ParentSection.KCollection[index - days].Close;
+                            leavingClose = this.ParentSection.KCollection[index - days].Close;
                         }
                         // Below index == days, this is a running average of all bars 0..index. At
                         // index 2 it is (last×2 + close)/3.
                         if (index < days)
                         {
-                            eight = ((lastVal * (decimal)index) + m.Close) / (decimal)(index + 1);
+                            average = ((lastVal * index) + m.Close) / (index + 1);
                         }
                         else
                         {
                             // After that the average slides. It scales back to a sum, adds this
                             // close, drops the close from days bars earlier, and divides by days.
-                            eight = ((lastVal * ((decimal)days)) + m.Close - seven) / (decimal)days;
+                            average = ((lastVal * days) + m.Close - leavingClose) / days;
 
                         }
 
                         // This uses the indexer, not Add, so two lines with the same period
                         // overwrite one key instead of throwing.
-                        dic[this.OutResultCollection[i].Name] = eight;
+                        dic[this.OutResultCollection[i].Name] = average;
 
                         DrawTypeModel type = new DrawTypeModel();
                         type.DrawColor = this.OutResultCollection[i].Color;
@@ -121,7 +121,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                         type.KeyCollection.Add(this.OutResultCollection[i].Name);
                         type.Name = "BrokenLine";
                         drawType.Add(type);
-                        wordsList.Add(new DrawWordModel { DrawColor = this.OutResultCollection[i].Color, Name = this.OutResultCollection[i].Name, Value = eight });
+                        wordsList.Add(new DrawWordModel { DrawColor = this.OutResultCollection[i].Color, Name = this.OutResultCollection[i].Name, Value = average });
                     }
                 }
                 this.DrawTypeCollection.Add(drawType);

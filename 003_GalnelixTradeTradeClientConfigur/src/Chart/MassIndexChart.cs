@@ -51,8 +51,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             ema3Array.RemoveRange(num, ema3Array.Count - num);
 
             List<KlineModel> kCollection = this.ParentSection.KCollection;
-            int a = (int)ParameterCollection[0].Value;
-            int b = (int)ParameterCollection[1].Value;
+            int emaDay = (int)ParameterCollection[0].Value;
+            int secondDay = (int)ParameterCollection[1].Value;
             int sumDay = (int)ParameterCollection[2].Value;
             for (int j = num; j < kCollection.Count; j++)
             {
@@ -60,13 +60,13 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 // Each value must be appended before the EMA call that reads index j from its
                 // list.
                 highLowArray.Add(m.High - m.Low);
-                decimal d00 = ChartUitilty.EMA(highLowArray, a, j);
-                emaHighLowArray.Add(d00);
-                decimal d01 = ChartUitilty.EMA(emaHighLowArray, b, j);
+                decimal emaHighLow = ChartUitilty.EMA(highLowArray, emaDay, j);
+                emaHighLowArray.Add(emaHighLow);
+                decimal doubleEma = ChartUitilty.EMA(emaHighLowArray, secondDay, j);
                 // This is the ratio of the single EMA of the range to its double EMA; leading bars
                 // whose High equals Low leave both at zero, and the ratio is then 0.
-                decimal d02 = d01 == 0 ? 0 : d00 / d01;
-                ema3Array.Add(d02);
+                decimal ratio = doubleEma == 0 ? 0 : emaHighLow / doubleEma;
+                ema3Array.Add(ratio);
                 // The ratios of the last sumDay bars, up to this one, are summed.
                 decimal sumVal = ema3Array.Skip(Math.Max(0, j - sumDay + 1)).Sum();
                 List<DrawTypeModel> drawType = new List<DrawTypeModel>();

@@ -40,15 +40,15 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             {
                 KlineModel m = this.ParentSection.KCollection[i];
                 // The reference bar is nDay - 1 bars back. With nDay 14 and i 20, it is bar 7.
-                int m2 = i - nDay + 1;
+                int referenceIndex = i - nDay + 1;
                 // Early bars clamp to bar 0, so the first bar always gives 100.
-                if (m2 < 0)
+                if (referenceIndex < 0)
                 {
-                    m2 = 0;
+                    referenceIndex = 0;
                 }
                 // The result is a ratio as a percentage: a close of 110 against 100 gives 110. A
                 // zero reference close makes the decimal division throw.
-                decimal val = m.Close * 100 / kCollection[m2].Close;
+                decimal val = m.Close * 100 / kCollection[referenceIndex].Close;
                 List<DrawTypeModel> drawType = new List<DrawTypeModel>();
                 Dictionary<string, decimal> dic = new Dictionary<string, decimal>();
                 List<DrawWordModel> wordsList = new List<DrawWordModel>();

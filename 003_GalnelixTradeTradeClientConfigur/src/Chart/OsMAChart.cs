@@ -55,9 +55,9 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 decimal val = shortEma - longEma;
                 // Append before the EMA call, because that call reads this list up to index i.
                 MACDList.Add(val);
-                decimal ddd = ChartUitilty.EMA(MACDList, m, i);
+                decimal signal = ChartUitilty.EMA(MACDList, m, i);
                 // OsMA is MACD minus its signal. MACD 0.5 and signal 0.3 give 0.2.
-                decimal osmaDec = val - ddd;
+                decimal osmaDec = val - signal;
 
                 List<DrawTypeModel> drawType = new List<DrawTypeModel>();
                 Dictionary<string, decimal> dic = new Dictionary<string, decimal>();

@@ -42,7 +42,7 @@ namespace Galnelix.Trade.TradeClient.Configure.DrawLine
             {
                 // Slope in screen pixels, where Y grows downward. Example: m1 (100,200) and m2
                 // (150,150) give -50 / 50 = -1.
-                double tan = (double)(m1.Y - m2.Y) / (double)(m1.X - m2.X);
+                double tan = (double)(m1.Y - m2.Y) / (m1.X - m2.X);
                 // A positive slope is flattened to horizontal, and the second handle's price is
                 // overwritten with the first's, so even a hit test changes the stored points.
                 if (tan > 0)
@@ -118,7 +118,7 @@ namespace Galnelix.Trade.TradeClient.Configure.DrawLine
             }
             else
             {
-                double tan = (double)(m1.Y - m2.Y) / (double)(m1.X - m2.X);
+                double tan = (double)(m1.Y - m2.Y) / (m1.X - m2.X);
                 // Same flattening as in HitTest; either call may rewrite the second handle's
                 // price.
                 if (tan > 0)
