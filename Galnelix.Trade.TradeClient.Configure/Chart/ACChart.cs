@@ -30,8 +30,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             List<KlineModel> kCollection = this.ParentSection.KCollection;
             for (int i = num; i < kCollection.Count; i++)
             {
-                aoBuffer.Add(ChartUitilty.SMA_MEDIAN(kCollection, 5, i) - ChartUitilty.SMA_MEDIAN(kCollection, 34, i));
-                decimal ac = aoBuffer[i] - ChartUitilty.SMA(aoBuffer, 5, i);
+                aoBuffer.Add(ChartUtility.SMA_MEDIAN(kCollection, 5, i) - ChartUtility.SMA_MEDIAN(kCollection, 34, i));
+                decimal ac = aoBuffer[i] - ChartUtility.SMA(aoBuffer, 5, i);
                 acBuffer.Add(ac);
                 // 第 0 根两者都为 0，与上一根相等算下降
                 decimal up = 0, down = 0;

@@ -51,11 +51,11 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 plusDMBuffer.Add(plusDM);
                 minusDMBuffer.Add(minusDM);
                 trBuffer.Add(tr);
-                decimal smoothTR = ChartUitilty.SMMA(trBuffer, period, i);
-                decimal plusDI = smoothTR == 0 ? 0 : 100 * ChartUitilty.SMMA(plusDMBuffer, period, i) / smoothTR;
-                decimal minusDI = smoothTR == 0 ? 0 : 100 * ChartUitilty.SMMA(minusDMBuffer, period, i) / smoothTR;
+                decimal smoothTR = ChartUtility.SMMA(trBuffer, period, i);
+                decimal plusDI = smoothTR == 0 ? 0 : 100 * ChartUtility.SMMA(plusDMBuffer, period, i) / smoothTR;
+                decimal minusDI = smoothTR == 0 ? 0 : 100 * ChartUtility.SMMA(minusDMBuffer, period, i) / smoothTR;
                 dxBuffer.Add(plusDI + minusDI == 0 ? 0 : 100 * Math.Abs(plusDI - minusDI) / (plusDI + minusDI));
-                decimal adx = ChartUitilty.SMMA(dxBuffer, period, i);
+                decimal adx = ChartUtility.SMMA(dxBuffer, period, i);
                 AddComputeRow(new decimal[] { adx, plusDI, minusDI }, "BrokenLine", "BrokenLine", "BrokenLine");
             }
         }

@@ -35,7 +35,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 KlineModel k = kCollection[i];
                 decimal lastClose = i > 0 ? kCollection[i - 1].Close : k.Close;
                 trBuffer.Add(Math.Max(k.High, lastClose) - Math.Min(k.Low, lastClose));
-                AddComputeRow(new decimal[] { ChartUitilty.SMA(trBuffer, period, i) }, "BrokenLine");
+                AddComputeRow(new decimal[] { ChartUtility.SMA(trBuffer, period, i) }, "BrokenLine");
             }
         }
     }

@@ -46,7 +46,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                     // 平移 shift 根：本K线画的是 shift 根之前的值，前几根以第 0 根为准
                     int period = (int)this.ParameterCollection[line * 2].Value;
                     int shift = (int)this.ParameterCollection[line * 2 + 1].Value;
-                    values[line] = ChartUitilty.SMMA(medianBuffer, period, Math.Max(0, i - shift));
+                    values[line] = ChartUtility.SMMA(medianBuffer, period, Math.Max(0, i - shift));
                 }
                 AddComputeRow(values, "BrokenLine", "BrokenLine", "BrokenLine");
             }

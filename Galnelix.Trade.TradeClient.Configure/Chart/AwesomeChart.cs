@@ -58,7 +58,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
                 this.priceBuffer.Add((kline.High + kline.Low) / 2);
                 // Difference between the 5-period and 34-period averages of the median prices up
                 // to candle i.
-                decimal diff = ChartUitilty.SMA(priceBuffer, 5, i) - ChartUitilty.SMA(priceBuffer, 34, i);
+                decimal diff = ChartUtility.SMA(priceBuffer, 5, i) - ChartUtility.SMA(priceBuffer, 34, i);
                 this.extBuffer.Add(diff);
                 decimal up = 0;
                 decimal down = 0;

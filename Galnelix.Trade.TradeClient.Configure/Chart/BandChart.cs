@@ -60,7 +60,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
 
             for (int i = num; i < kCollection.Count; i++)
             {
-                decimal sma = ChartUitilty.SMA(kCollection, period, i);
+                decimal sma = ChartUtility.SMA(kCollection, period, i);
                 this.MovingBuffer.Add(sma);
                 decimal bandWidth=0;
                 // On the first candle the band width is zero, so all three lines equal the

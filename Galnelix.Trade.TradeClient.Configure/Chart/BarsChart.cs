@@ -49,7 +49,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
             for (int i = num; i < kCollection.Count; i++)
             {
                 Galnelix.Trade.Server.Model.KlineModel kline = this.ParentSection.KCollection[i];
-                decimal ema = ChartUitilty.EMA(kCollection, period, i);
+                decimal ema = ChartUtility.EMA(kCollection, period, i);
                 this.emaBuffer.Add(ema);
                 // emaBuffer[i] is the value just added, which holds only because the buffer was
                 // truncated to num first. For example, High 105 against an average of 100 gives 5.

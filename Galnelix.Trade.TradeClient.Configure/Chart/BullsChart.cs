@@ -48,7 +48,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
             for (int i = num; i < kCollection.Count; i++)
             {
 
-                decimal ema = ChartUitilty.EMA(kCollection, period, i);
+                decimal ema = ChartUtility.EMA(kCollection, period, i);
                 this.emaBuffer.Add(ema);
                 Galnelix.Trade.Server.Model.KlineModel kline = this.ParentSection.KCollection[i];
 

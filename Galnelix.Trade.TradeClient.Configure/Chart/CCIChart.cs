@@ -45,7 +45,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart {
             decimal k = 0.015m / period;
             for (int i = num; i < kCollection.Count; i++)
             {
-                decimal sma = ChartUitilty.SMA(kCollection, period, i);
+                decimal sma = ChartUtility.SMA(kCollection, period, i);
                 Galnelix.Trade.Server.Model.KlineModel kline = this.ParentSection.KCollection[i];
                 // The window covers up to period candles ending at i and is clamped at 0 near the
                 // start.

@@ -10,7 +10,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
     /// Static moving-average helpers shared by the indicator charts. Index overloads return one
     /// value; list overloads return one value per input element.
     /// </summary>
-    internal class ChartUitilty
+    internal class ChartUtility
     {
         /// <summary>
         /// Exponential average of the element-wise difference array1 - array2, seeded with the
@@ -352,8 +352,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 }
                 // Each call restarts the recursion from HL[0], so one bar costs O(j) and a full
                 // recompute costs O(n²).
-                decimal smoothedRange = ChartUitilty.EMA(HL, period, j);
-                decimal referenceRange = ChartUitilty.EMA(HL, period, referenceIndex);
+                decimal smoothedRange = ChartUtility.EMA(HL, period, j);
+                decimal referenceRange = ChartUtility.EMA(HL, period, referenceIndex);
                 // Divides by the smoothed range rocPeriod - 1 bars back, so with a ROC period of
                 // 10, bar 25 is compared with bar 16. If that smoothed range is zero, for example
                 // when every bar so far has High equal to Low, the result is 0.
@@ -449,8 +449,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
 
             for (j = num; j < KCollection.Count; j++)
             {
-                decimal upAverage = ChartUitilty.SMA(extMaxBuffer, period, j);
-                decimal downAverage = ChartUitilty.SMA(extMinBuffer, period, j);
+                decimal upAverage = ChartUtility.SMA(extMaxBuffer, period, j);
+                decimal downAverage = ChartUtility.SMA(extMinBuffer, period, j);
                 decimal dem = upAverage + downAverage;
                 // The share of averaged up-moves in total movement lies between 0 and 1; averages
                 // of 3 and 1 give 0.75. A window with no movement yields 0 instead of dividing by
@@ -516,7 +516,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 KlineModel latestModel = ParentSection.KCollection[i];
                 // Close minus the mean of closes over the last period bars, including this one.
                 // The window shrinks near the start, so bar 0 always yields 0.
-                decimal result = latestModel.Close - ChartUitilty.SMA(KCollection, period, i);
+                decimal result = latestModel.Close - ChartUtility.SMA(KCollection, period, i);
                 List<DrawTypeModel> drawTypes = new List<DrawTypeModel>();
                 Dictionary<string, decimal> keyValues = new Dictionary<string, decimal>();
                 List<DrawWordModel> drawWords = new List<DrawWordModel>();

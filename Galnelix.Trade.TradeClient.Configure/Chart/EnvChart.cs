@@ -55,7 +55,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             List<KlineModel> kCollection = this.ParentSection.KCollection;
             for (int i = num; i < kCollection.Count; i++)
             {
-                decimal sma = ChartUitilty.SMA(kCollection, period, i);
+                decimal sma = ChartUtility.SMA(kCollection, period, i);
                 // The deviation is a percentage of the SMA. With SMA 200 and 0.1, up is 200.2 and
                 // down is 199.8.
                 decimal up = (1 + deviation / 100) * sma;

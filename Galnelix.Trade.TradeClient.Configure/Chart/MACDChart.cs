@@ -52,12 +52,12 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             int m = (int)ParameterCollection[2].Value;
             for (int i = num; i < kCollection.Count; i++)
             {
-                decimal longEma = ChartUitilty.EMA(kCollection, longDay, i);
-                decimal shortEma = ChartUitilty.EMA(kCollection, shortDay, i);
+                decimal longEma = ChartUtility.EMA(kCollection, longDay, i);
+                decimal shortEma = ChartUtility.EMA(kCollection, shortDay, i);
                 decimal val = shortEma - longEma;
                 // Append before the EMA call, because that call reads this list up to index i.
                 MACDList.Add(val);
-                decimal signal = ChartUitilty.EMA(MACDList, m, i);
+                decimal signal = ChartUtility.EMA(MACDList, m, i);
                 decimal[] values = new decimal[] { signal, val };
 
                 // Drawing types follow the output order: the signal is drawn as a line and MACD as

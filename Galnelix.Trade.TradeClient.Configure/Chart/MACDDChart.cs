@@ -90,9 +90,9 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             int m = (int)ParameterCollection[2].Value;
             // The full EMA series are rebuilt from bar 0 on every call. Only rows from num onward
             // are appended, so earlier rows keep their cached values.
-            List<decimal> shortEma = ChartUitilty.EMA(kCollection, shortDay);
-            List<decimal> longEma = ChartUitilty.EMA(kCollection, longDay);
-            List<decimal> deaList = ChartUitilty.EMA_SUB(shortEma, longEma, m);
+            List<decimal> shortEma = ChartUtility.EMA(kCollection, shortDay);
+            List<decimal> longEma = ChartUtility.EMA(kCollection, longDay);
+            List<decimal> deaList = ChartUtility.EMA_SUB(shortEma, longEma, m);
             for (int i = num; i < kCollection.Count; i++)
             {
                 decimal difValue = shortEma[i] - longEma[i];

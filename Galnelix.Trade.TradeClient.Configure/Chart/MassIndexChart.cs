@@ -60,9 +60,9 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 // Each value must be appended before the EMA call that reads index j from its
                 // list.
                 highLowArray.Add(m.High - m.Low);
-                decimal emaHighLow = ChartUitilty.EMA(highLowArray, emaDay, j);
+                decimal emaHighLow = ChartUtility.EMA(highLowArray, emaDay, j);
                 emaHighLowArray.Add(emaHighLow);
-                decimal doubleEma = ChartUitilty.EMA(emaHighLowArray, secondDay, j);
+                decimal doubleEma = ChartUtility.EMA(emaHighLowArray, secondDay, j);
                 // This is the ratio of the single EMA of the range to its double EMA; leading bars
                 // whose High equals Low leave both at zero, and the ratio is then 0.
                 decimal ratio = doubleEma == 0 ? 0 : emaHighLow / doubleEma;

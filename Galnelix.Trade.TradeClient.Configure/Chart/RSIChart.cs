@@ -38,8 +38,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
                 decimal change = i > 0 ? kCollection[i].Close - kCollection[i - 1].Close : 0;
                 gainBuffer.Add(Math.Max(change, 0));
                 lossBuffer.Add(Math.Max(-change, 0));
-                decimal gain = ChartUitilty.SMMA(gainBuffer, period, i);
-                decimal loss = ChartUitilty.SMMA(lossBuffer, period, i);
+                decimal gain = ChartUtility.SMMA(gainBuffer, period, i);
+                decimal loss = ChartUtility.SMMA(lossBuffer, period, i);
                 // 没有涨跌时为 0
                 decimal rsi = gain + loss == 0 ? 0 : 100 * gain / (gain + loss);
                 AddComputeRow(new decimal[] { rsi }, "BrokenLine");

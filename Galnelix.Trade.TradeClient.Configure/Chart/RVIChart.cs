@@ -46,8 +46,8 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             {
                 numeratorBuffer.Add(Weighted(j => kCollection[j].Close - kCollection[j].Open, i));
                 denominatorBuffer.Add(Weighted(j => kCollection[j].High - kCollection[j].Low, i));
-                decimal denominator = ChartUitilty.SMA(denominatorBuffer, period, i);
-                rviBuffer.Add(denominator == 0 ? 0 : ChartUitilty.SMA(numeratorBuffer, period, i) / denominator);
+                decimal denominator = ChartUtility.SMA(denominatorBuffer, period, i);
+                rviBuffer.Add(denominator == 0 ? 0 : ChartUtility.SMA(numeratorBuffer, period, i) / denominator);
                 AddComputeRow(new decimal[] { rviBuffer[i], Weighted(j => rviBuffer[j], i) }, "BrokenLine", "BrokenLine");
             }
         }

@@ -30,7 +30,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             int period = (int)this.ParameterCollection[0].Value;
             for (int i = num; i < kCollection.Count; i++)
             {
-                decimal sma = ChartUitilty.SMA(kCollection, period, i);
+                decimal sma = ChartUtility.SMA(kCollection, period, i);
                 int begin = Math.Max(0, i - period + 1);
                 decimal sum = 0;
                 for (int j = begin; j <= i; j++)

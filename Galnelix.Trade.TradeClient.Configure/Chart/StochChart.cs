@@ -42,12 +42,12 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             for (int i = num; i < kCollection.Count; i++)
             {
                 decimal high, low;
-                ChartUitilty.HighLow(kCollection, kPeriod, i, out high, out low);
+                ChartUtility.HighLow(kCollection, kPeriod, i, out high, out low);
                 closeLowBuffer.Add(kCollection[i].Close - low);
                 highLowBuffer.Add(high - low);
-                decimal range = ChartUitilty.SMA(highLowBuffer, slowing, i);
-                kBuffer.Add(range == 0 ? 0 : 100 * ChartUitilty.SMA(closeLowBuffer, slowing, i) / range);
-                AddComputeRow(new decimal[] { kBuffer[i], ChartUitilty.SMA(kBuffer, dPeriod, i) }, "BrokenLine", "BrokenLine");
+                decimal range = ChartUtility.SMA(highLowBuffer, slowing, i);
+                kBuffer.Add(range == 0 ? 0 : 100 * ChartUtility.SMA(closeLowBuffer, slowing, i) / range);
+                AddComputeRow(new decimal[] { kBuffer[i], ChartUtility.SMA(kBuffer, dPeriod, i) }, "BrokenLine", "BrokenLine");
             }
         }
     }

@@ -33,7 +33,7 @@ namespace Galnelix.Trade.TradeClient.Configure.Chart
             for (int i = num; i < kCollection.Count; i++)
             {
                 decimal high, low;
-                ChartUitilty.HighLow(kCollection, period, i, out high, out low);
+                ChartUtility.HighLow(kCollection, period, i, out high, out low);
                 // 区间为 0 时为 0
                 decimal value = high == low ? 0 : -100 * (high - kCollection[i].Close) / (high - low);
                 AddComputeRow(new decimal[] { value }, "BrokenLine");
