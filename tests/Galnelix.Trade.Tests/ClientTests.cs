@@ -129,12 +129,12 @@ namespace Galnelix.Trade.Tests
 
             string timestamp = call.Call("KlineLoader", new KlineRequestModel_in { Code = "XAU", Type = 6, StartTime = 1795392000 }, out invalid);
             Assert.Empty(invalid);
-            Assert.True(PumpUntil(() => results.Count == 1, 5000));
+            Assert.True(PumpUntil(() => { lock (results) return results.Count == 1; }, 5000));
             Assert.Equal(timestamp, results[0].Timestamp);
             Assert.Equal(new uint[] { 1795392000, 1795996800 }, results[0].ItemCollection.Select(k => k.time));
 
             timestamp = call.Call("KlineLoader", new KlineRequestModel_in { Code = "NONE", Type = 6 }, out invalid);
-            Assert.True(PumpUntil(() => errors.Count == 1, 5000));
+            Assert.True(PumpUntil(() => { lock (errors) return errors.Count == 1; }, 5000));
             Assert.Equal("2", errors[0].ErrorCode);
             Assert.Equal(timestamp, errors[0].Timestamp);
 
@@ -159,7 +159,7 @@ namespace Galnelix.Trade.Tests
             loader.LoadProductSucc += msg => { lock (raised) raised.Add("product " + msg); };
             loader.LoadErr += msg => { lock (raised) raised.Add("error " + msg); };
             loader.Load();
-            Assert.True(PumpUntil(() => raised.Count == 2, 5000));
+            Assert.True(PumpUntil(() => { lock (raised) return raised.Count == 2; }, 5000));
             Assert.Equal(new[] { "category OK", "product OK" }, raised.OrderBy(r => r));
 
             Assert.Equal(new[] { "贵金属", "能源", "有色金属" }, global.ProductCategoryCollection.ItemCollection.Select(c => c.Name));
